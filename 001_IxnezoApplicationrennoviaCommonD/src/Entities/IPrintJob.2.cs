@@ -1,0 +1,20 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities.Base;
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;
+
+namespace Ixnezo.Application.rennovia.Common.Data.Itfc.Entities;
+
+/// <summary>
+/// Does not extend ISyncedEntity, so print jobs carry no ExtRef or sync fields.
+/// </summary>
+public interface IPrintJob : IIdEntity, IBaseEntity, ITrackedEntity
+{
+    long PrintingProfileId { get; set; }
+    string Name { get; set; }
+    string? Description { get; set; }
+    PrintJobStatus Status { get; set; }
+    int TotalMedia { get; set; }
+    int PrintedMedia { get; set; }
+    DateTime? StartedAt { get; set; }
+    DateTime? CompletedAt { get; set; }
+    string? ErrorMessage { get; set; }
+}

@@ -1,0 +1,21 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities.Base;
+
+namespace Ixnezo.Application.rennovia.Common.Data.Itfc.Entities;
+
+public interface IProduct : IIdEntity, IBaseEntity, ITrackedEntity, ISyncedEntity
+{
+    long? ParentProductId { get; set; }
+    long? ProductCategoryId { get; set; }
+    long? OriginPropertyId { get; set; }
+    /// <summary>
+    /// Non-nullable, so every product carries a thumbnail media id, while RawMediaId may be null.
+    /// </summary>
+    long ThumbMediaId { get; set; }
+    long? RawMediaId { get; set; }
+    string Name { get; set; }
+    string Code { get; set; }
+    string? SKU { get; set; }
+    decimal Price { get; set; }
+    string? ShortDescription { get; set; }
+    string? Description { get; set; }
+}

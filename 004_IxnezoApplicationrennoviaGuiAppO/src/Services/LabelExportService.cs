@@ -1,0 +1,246 @@
+using System.Data;
+using System.Globalization;
+using System.IO;
+using Microsoft.Extensions.Logging;
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
+using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration;
+
+namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Services;
+
+/// <summary>
+/// Top-level orchestrator for the OrderPrintTool's label-export flow. Iterates
+/// over the loaded label rows, slices them into one spreadsheet per group
+/// (per <see cref="LabelGroupMode"/>), expands the destination template per
+/// group, and writes each workbook to its own output <c>.xlsx</c>.
+///
+/// Async by design — the caller is the GUI Export button.
+/// </summary>
+public class LabelExportService : ILabelExportService
+{
+    private readonly OrderPrintToolOption _option;
+    private readonly Microsoft.Extensions.DependencyInjection.IServiceScopeFactory? _scopeFactory;
+    private readonly Microsoft.Extensions.Logging.ILogger<LabelExportService>? _logger;
+    private readonly Microsoft.Extensions.Logging.ILogger<ExcelLabelGenerator>? _generatorLogger;
+
+    public LabelExportService(
+        OrderPrintToolOption option,
+        Microsoft.Extensions.DependencyInjection.IServiceScopeFactory? scopeFactory = null,
+        Microsoft.Extensions.Logging.ILogger<LabelExportService>? logger = null,
+        Microsoft.Extensions.Logging.ILogger<ExcelLabelGenerator>? generatorLogger = null)
+    {
+        _option = option ?? throw new ArgumentNullException(nameof(option));
+        _scopeFactory = scopeFactory;
+        _logger = logger;
+        _generatorLogger = generatorLogger;
+    }
+
+    /// <summary>
+    /// Bins <paramref name="rows"/> by <paramref name="mode"/>, expands the
+    /// user's <paramref name="destinationTemplate"/> per group, and writes one
+    /// <c>.xlsx</c> per group.
+    /// </summary>
+    public async Task<IValueResult<LabelExportBatchReportDto>> ExportGroupedAsync(
+        IReadOnlyList<LabelRowDto> rows,
+        LabelGroupMode mode,
+        string? destinationTemplate,
+        CancellationToken ct = default)
+    {
+        LabelExportBatchReportDto batch = new LabelExportBatchReportDto { Mode = mode };
+
+        // Sync fast paths still go through the async shell so the GUI's caller-side awaits do not
+        // need to handle both code paths differently.
+        if (rows is null || rows.Count == 0) return Result.Success(batch);
+
+        // Whitespace-only templates count as absent, so each group falls back to a default
+        // destination.
+        string? resolvedTemplate = string.IsNullOrWhiteSpace(destinationTemplate) ? null : destinationTemplate;
+
+        IEnumerable<LabelGroup> groups = LabelGroupSplitter.Split(rows, mode, resolvedTemplate);
+
+        // Even in a sequential dispatch there's no global lock on the file we
+        // write to, so two exports going on at the same time will target the
+        // same files (and crash on the second save). The caller is expected
+        // to run a single ExportGroupedAsync at a time.
+        foreach (LabelGroup group in groups)
+        {
+            // Groups with no destination all get the timestamped name. Two groups within the same
+            // second would get the same path.
+            string groupDestination = ResolveDestination(group.DestinationFile);
+            // Workbooks are written one after another; a failed group records an error and the
+            // loop moves on.
+            LabelExportReportDto report = await WriteOneWorkbookAsync(group.Rows, group.ResolvedCellTemplate, groupDestination, ct);
+            batch.Reports.Add(report);
+            // Cancellation is checked after the report is added, so finished groups keep their
+            // reports while the OperationCanceledException propagates.
+            ct.ThrowIfCancellationRequested();
+        }
+
+        return Result.Success(batch);
+    }
+
+    private Task<LabelExportReportDto> WriteOneWorkbookAsync(
+        IReadOnlyList<LabelRowDto> rows,
+        string? resolvedCellTemplate,
+        string destPath,
+        CancellationToken ct)
+    {
+        // Count printed labels = unique (OrderNo, ProdCat) pairs, regardless of quantity.
+        // Collapse per-variation rows so each distinct (OrderNo, ProdCat) becomes one row
+        // regardless of how many prod_vars the order carries.
+        List<LabelRowDto> collapsed = CollapseToOrderLabels(rows);
+
+        // LabelCount is fixed before writing, so it holds even when the workbook fails.
+        var report = new LabelExportReportDto { OutputPath = destPath, LabelCount = collapsed.Count };
+        // The token only stops the work from starting; once running, writing is not interrupted.
+        return System.Threading.Tasks.Task.Run(() =>
+        {
+            // The writer throws IOException when the user has the workbook open in Excel.
+            // Surface that as a clear per-group error rather than letting the whole batch abort.
+            try
+            {
+                DataTable dt = BuildDataTable(collapsed);
+                var generator = new ExcelLabelGenerator(resolvedCellTemplate, _generatorLogger);
+                report.PageCount = generator.GenerateLabels(
+                    dt,
+                    destPath,
+                    _option.Settings.Print.LabelColumnsPerPage,
+                    _option.Settings.Print.LabelRowsPerPage,
+                    _option.Settings.Print.LabelWidthPt,
+                    _option.Settings.Print.LabelHeightPt);
+            }
+            catch (System.IO.IOException ioex) when (IsFileLocked(ioex, destPath))
+            {
+                // Only locked-file errors are logged as warnings; any other failure is logged as
+                // an error. Either way the report carries the message.
+                _logger?.LogWarning(ioex, "Label output {Path} is busy", destPath);
+                report.Errors.Add($"{destPath}: {ioex.Message}");
+            }
+            catch (Exception ex)
+            {
+                _logger?.LogError(ex, "Workbook export failed for {Path}", destPath);
+                report.Errors.Add($"{destPath}: {ex.Message}");
+            }
+            return report;
+        }, ct);
+    }
+
+    /// <summary>
+    /// Falls back when no destination was given: a timestamped filename
+    /// in the configured output root, or a temp directory if the root is
+    /// also unset.
+    /// </summary>
+    private string ResolveDestination(string? destinationPath)
+    {
+        if (!string.IsNullOrWhiteSpace(destinationPath)) return destinationPath;
+
+        // Local time, second resolution, matching the template's timestamp format.
+        string stamp = DateTime.Now.ToString(format: "yyyy-MM-dd_HHmmss", provider: CultureInfo.InvariantCulture);
+        string fileName = $"labels_{stamp}.xlsx";
+        string root = _option.OutputRootPath;
+        if (string.IsNullOrWhiteSpace(root))
+        {
+            // This keeps a default export writable when no output root is configured.
+            root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "OrderPrintTool", "labels");
+        }
+        return System.IO.Path.Combine(root, fileName);
+    }
+
+    /// <summary>
+    /// Collapses per-variation rows into one print label per
+    /// <c>(OrderNo, ProdCat)</c> regardless of how many order_prod_variations
+    /// the row carries.
+    ///
+    /// Output ordering is deterministic: orders sorted alphabetically by
+    /// <c>order_no</c> (OrdinalIgnoreCase), then within the same order by
+    /// <c>prod_cat</c>, regardless of input arrival order.
+    /// </summary>
+    internal static List<LabelRowDto> CollapseToOrderLabels(
+        IReadOnlyList<LabelRowDto> rows)
+    {
+        var result = new List<LabelRowDto>();
+        // The grouping key is ordinal and case-sensitive while the ordering ignores case, so "a1"
+        // and "A1" stay separate labels.
+        foreach (var byOrder in rows
+            .GroupBy(r => (r.OrderNo, r.ProdCat))
+            .OrderBy(g => g.Key.OrderNo, StringComparer.OrdinalIgnoreCase)
+            .ThenBy(g => g.Key.ProdCat, StringComparer.OrdinalIgnoreCase))
+        {
+            // Customer and contact fields come from the first row of each group. Fields not
+            // copied, such as Sku, stay at their defaults.
+            var first = byOrder.First();
+            // One line per variation list with its summed quantity appended → "BR4 : 1\nBR8 : 1",
+            // sorted alphabetically so each line is self-contained.
+            string combinedVarLines = string.Join("\n", byOrder
+                .GroupBy(r => r.ProdVarTypeList ?? string.Empty)
+                .OrderBy(vg => vg.Key, StringComparer.OrdinalIgnoreCase)
+                .Select(vg => $"{vg.Key} : {vg.Sum(r => Math.Max(1, r.Quantity))}"));
+            result.Add(new LabelRowDto
+            {
+                OrderNo = first.OrderNo,
+                CustomerName = first.CustomerName,
+                Email = first.Email,
+                Phone = first.Phone,
+                ProdCat = first.ProdCat,
+                ProdVarTypeList = combinedVarLines,
+                BatchDate = first.BatchDate,
+                // Total quantity across the collapsed rows.
+                Quantity = byOrder.Sum(r => Math.Max(1, r.Quantity)),
+            });
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Builds the column shape the shipped <c>Label</c> worksheet expects — see
+    /// <see cref="ExcelLabelGenerator"/> for how the names map onto the
+    /// <c>{order_no}</c> / <c>{customer_name}</c> / etc. cell placeholders.
+    /// </summary>
+    internal static DataTable BuildDataTable(IReadOnlyList<LabelRowDto> rows)
+    {
+        // Column order must match the value order in Rows.Add below, since values are matched by
+        // position.
+        var dt = new DataTable("Labels");
+        dt.Columns.Add("order_no", typeof(string));
+        dt.Columns.Add("customer_name", typeof(string));
+        dt.Columns.Add("email", typeof(string));
+        dt.Columns.Add("phone", typeof(string));
+        dt.Columns.Add("prod_cat", typeof(string));
+        dt.Columns.Add("prod_var_type_list", typeof(string));
+        dt.Columns.Add("prod_name", typeof(string));
+        dt.Columns.Add("sku", typeof(string));
+        dt.Columns.Add("original_file_name", typeof(string));
+        dt.Columns.Add("ordinal", typeof(string));
+        // Quantity is the only non-string column.
+        dt.Columns.Add("quantity", typeof(int));
+        dt.Columns.Add("destination_file", typeof(string));
+        dt.Columns.Add("batch_date", typeof(string));
+
+        foreach (LabelRowDto r in rows)
+        {
+            dt.Rows.Add(
+                r.OrderNo,
+                r.CustomerName,
+                r.Email,
+                r.Phone,
+                r.ProdCat,
+                r.ProdVarTypeList,
+                r.ProdName,
+                r.Sku,
+                r.OriginalFileName,
+                r.Ordinal,
+                r.Quantity,
+                r.DestinationFile,
+                r.BatchDate);
+        }
+
+        return dt;
+    }
+
+    /// <summary>
+    /// Matches sharing (0x20) or lock (0x21) HRESULT codes, or any IOException whose message
+    /// contains the path.
+    /// </summary>
+    private static bool IsFileLocked(System.IO.IOException ex, string path) =>
+        (ex.HResult & 0xFFFF) is 0x20 /* ERROR_SHARING_VIOLATION */ or 0x21 /* ERROR_LOCK_VIOLATION */ ||
+        ex.Message.Contains(path, StringComparison.OrdinalIgnoreCase);
+}

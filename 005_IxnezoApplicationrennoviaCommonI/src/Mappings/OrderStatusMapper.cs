@@ -1,0 +1,28 @@
+/*
+ * Converts OrderStatus values to their enum names and back, with Received as the fallback when the
+ * text is empty or cannot be parsed.
+ */
+namespace Ixnezo.Application.rennovia.Common.Integration.Mappings;
+
+using Data.Itfc.Enumerations;
+using System;
+
+/// <summary>
+/// Integration mapping helpers for <see cref="OrderStatus"/>.
+/// </summary>
+public static class OrderStatusMapper
+{
+    public static string ToWire(OrderStatus pmStatus) => pmStatus.ToString();
+
+    /// <summary>
+    /// Returns <see cref="OrderStatus.Received"/> for unknown/empty wire status.
+    /// </summary>
+    public static OrderStatus FromWire(string? wireStatus)
+    {
+        if (string.IsNullOrEmpty(wireStatus)) return OrderStatus.Received;
+        // Parsing ignores case, so received maps to Received.
+        return Enum.TryParse<OrderStatus>(wireStatus, ignoreCase: true, out var parsed)
+            ? parsed
+            : OrderStatus.Received;
+    }
+}

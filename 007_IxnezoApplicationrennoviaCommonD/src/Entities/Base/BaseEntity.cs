@@ -1,0 +1,9 @@
+namespace Ixnezo.Application.rennovia.Common.Data.Entities.Base
+{
+    /// <summary>
+    /// Empty root type. ProductCategoryProperty derives from it directly and so has no Id.
+    /// </summary>
+    public abstract class BaseEntity
+    {
+    }
+}
