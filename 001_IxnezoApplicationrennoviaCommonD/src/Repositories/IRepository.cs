@@ -1,0 +1,9 @@
+namespace Ixnezo.Application.rennovia.Common.Data.Itfc.Repositories
+{
+    /// <summary>
+    /// Marker of every repository.
+    /// </summary>
+    public interface IRepository
+    {
+    }
+}
