@@ -46,6 +46,10 @@ public class RennoViaDbContext : DbContext
     // Offline-print-completion retry queue.
     public DbSet<PrintStatusWriteQueueRow> PrintStatusWriteQueueRows { get; set; }
 
+    // Kiosk tables
+    public DbSet<KioskShipment> KioskShipments { get; set; }
+    public DbSet<KioskShipmentPhoto> KioskShipmentPhotos { get; set; }
+
     protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
     {
         // The connection string applies only when no provider was set earlier, for example through
@@ -67,6 +71,24 @@ public class RennoViaDbContext : DbContext
         ConfigurePrintEntities(modelBuilder);
         ConfigureOrderEntities(modelBuilder);
         ConfigurePrintQueueEntities(modelBuilder);
+        ConfigureKioskEntities(modelBuilder);
+    }
+
+    /// <summary>
+    /// Configure kiosk entities
+    /// </summary>
+    private void ConfigureKioskEntities(ModelBuilder modelBuilder)
+    {
+        modelBuilder.Entity<KioskShipment>(entity =>
+        {
+            // One shipment per aggregation key.
+            entity.HasIndex(e => e.AggregationKey).IsUnique();
+        });
+
+        modelBuilder.Entity<KioskShipmentPhoto>(entity =>
+        {
+            entity.HasIndex(e => new { e.ShipmentId, e.PhotoIndex });
+        });
     }
 
     /// <summary>
@@ -454,6 +476,48 @@ public class RennoViaDbContext : DbContext
         if (!ColumnExists("OrderItems", "Format"))
         {
             Database.ExecuteSqlRaw("ALTER TABLE OrderItems ADD COLUMN Format TEXT NULL");
+        }
+
+        // Kiosk shipments and their photos. The indices here repeat ConfigureKioskEntities.
+        if (!TableExists("KioskShipments"))
+        {
+            Database.ExecuteSqlRaw(@"
+                CREATE TABLE KioskShipments (
+                    Id INTEGER NOT NULL CONSTRAINT PK_KioskShipments PRIMARY KEY AUTOINCREMENT,
+                    Created TEXT NOT NULL,
+                    Changed TEXT NULL,
+                    AggregationKey TEXT NOT NULL,
+                    Status INTEGER NOT NULL,
+                    ArchiveFolderPath TEXT NOT NULL,
+                    PhotoCount INTEGER NOT NULL,
+                    ConfirmUrl TEXT NOT NULL,
+                    ConfirmedAt TEXT NULL,
+                    StagedAt TEXT NULL,
+                    Attempts INTEGER NOT NULL,
+                    LastDrainError TEXT NULL,
+                    IsAcknowledged INTEGER NOT NULL,
+                    ArchivePurgedAt TEXT NULL
+                );
+                CREATE UNIQUE INDEX IX_KioskShipments_AggregationKey ON KioskShipments (AggregationKey);
+            ");
+        }
+        if (!TableExists("KioskShipmentPhotos"))
+        {
+            Database.ExecuteSqlRaw(@"
+                CREATE TABLE KioskShipmentPhotos (
+                    Id INTEGER NOT NULL CONSTRAINT PK_KioskShipmentPhotos PRIMARY KEY AUTOINCREMENT,
+                    Created TEXT NOT NULL,
+                    Changed TEXT NULL,
+                    ShipmentId INTEGER NOT NULL,
+                    PhotoIndex INTEGER NOT NULL,
+                    OriginalFileName TEXT NOT NULL,
+                    LocalOriginalPath TEXT NOT NULL,
+                    ThumbnailPath TEXT NULL,
+                    AttachmentId INTEGER NOT NULL,
+                    Copies INTEGER NOT NULL
+                );
+                CREATE INDEX IX_KioskShipmentPhotos_ShipmentId_PhotoIndex ON KioskShipmentPhotos (ShipmentId, PhotoIndex);
+            ");
         }
     }
 

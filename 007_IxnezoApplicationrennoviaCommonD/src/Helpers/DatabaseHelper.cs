@@ -29,7 +29,10 @@ namespace Ixnezo.Application.rennovia.Common.Data.Helpers
             // The return value is ignored, so this check does not stop creation or migration when
             // no connection is possible.
             _dbContext.CanConnect();
-            _dbContext.EnsureDatabase();
+            if (!_dbContext.EnsureDatabase())
+            {
+                throw new InvalidOperationException("Database creation or schema update failed.");
+            }
             // Migrate runs only when migrations are pending, so an up-to-date database is left
             // unchanged.
             var pending = _dbContext.Database.GetPendingMigrations().ToList();

@@ -11,7 +11,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using Microsoft.EntityFrameworkCore;
 using Ixnezo.Application.rennovia.Common.Data.Context;
-using Ixnezo.Application.rennovia.Common.Data.Itfc.Contexts;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities.Base;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Repositories;

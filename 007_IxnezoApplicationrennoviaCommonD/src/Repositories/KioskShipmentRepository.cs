@@ -94,12 +94,12 @@ public class KioskShipmentRepository : IKioskShipmentRepository
     if (olderThanDays <= 0)
       return Array.Empty<IKioskShipment>();
 
-    // With olderThanDays 30, a Shipped, unpurged shipment last changed 31 days ago qualifies,
+    // With olderThanDays 30, a Staged, unpurged shipment last changed 31 days ago qualifies,
     // while one changed 29 days ago does not.
     var cutoff = DateTime.UtcNow.AddDays(-olderThanDays);
     return [
       .._dbSet
-        .Where(s => (s.Status == KioskShipmentStatus.Shipped
+        .Where(s => (s.Status == KioskShipmentStatus.Staged
           || s.Status == KioskShipmentStatus.Failed
           || s.Status == KioskShipmentStatus.Cancelled)
           && s.ArchivePurgedAt == null

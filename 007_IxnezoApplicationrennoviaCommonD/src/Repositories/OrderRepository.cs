@@ -163,8 +163,8 @@ namespace Ixnezo.Application.rennovia.Common.Data.Repositories
         /// </summary>
         public IQueryable<IOrder> GetPendingPayment(bool includeTransient = false)
         {
-            // "Pending payment" is exactly the Notificado status; no other status is included.
-            return ApplyTransientFilter(_dbSet.Where(o => o.Status == OrderStatus.Notificado && !o.Deleted), includeTransient);
+            // "Pending payment" is exactly the WaitForPay status; no other status is included.
+            return ApplyTransientFilter(_dbSet.Where(o => o.Status == OrderStatus.WaitForPay && !o.Deleted), includeTransient);
         }
 
         /// <summary>
@@ -172,9 +172,9 @@ namespace Ixnezo.Application.rennovia.Common.Data.Repositories
         /// </summary>
         public IQueryable<IOrder> GetInPrinting(bool includeTransient = false)
         {
-            // "In printing" covers both Preparacion and EnviadoFabrica; the parentheses keep the
+            // "In printing" covers both PrepareForPrinting and InPrinting; the parentheses keep the
             // Deleted check applying to both.
-            return ApplyTransientFilter(_dbSet.Where(o => (o.Status == OrderStatus.Preparacion || o.Status == OrderStatus.EnviadoFabrica) && !o.Deleted), includeTransient);
+            return ApplyTransientFilter(_dbSet.Where(o => (o.Status == OrderStatus.PrepareForPrinting || o.Status == OrderStatus.InPrinting) && !o.Deleted), includeTransient);
         }
 
         /// <summary>
@@ -182,8 +182,8 @@ namespace Ixnezo.Application.rennovia.Common.Data.Repositories
         /// </summary>
         public IQueryable<IOrder> GetCompleted(bool includeTransient = false)
         {
-            // Only CompletadoEntregado counts as completed.
-            return ApplyTransientFilter(_dbSet.Where(o => o.Status == OrderStatus.CompletadoEntregado && !o.Deleted), includeTransient);
+            // Only Completed counts as completed.
+            return ApplyTransientFilter(_dbSet.Where(o => o.Status == OrderStatus.Completed && !o.Deleted), includeTransient);
         }
 
         /// <summary>

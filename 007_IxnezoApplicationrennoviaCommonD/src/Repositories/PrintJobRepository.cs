@@ -49,8 +49,8 @@ namespace Ixnezo.Application.rennovia.Common.Data.Repositories
 
         public IQueryable<IPrintJob> GetActive()
         {
-            // "Active" means Pending or Processing; Completed and Failed jobs are excluded.
-            return _dbSet.Where(j => j.Status == PrintJobStatus.Pending || j.Status == PrintJobStatus.Processing);
+            // "Active" means Pending or Printing; Completed and Failed jobs are excluded.
+            return _dbSet.Where(j => j.Status == PrintJobStatus.Pending || j.Status == PrintJobStatus.Printing);
         }
 
         public IQueryable<IPrintJob> GetCompleted()

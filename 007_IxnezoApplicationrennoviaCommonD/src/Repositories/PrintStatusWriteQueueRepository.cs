@@ -67,7 +67,7 @@ public class PrintStatusWriteQueueRepository : IPrintStatusWriteQueueRepository
 	// keeping only those whose TargetStatus equals the given status.
 	public IReadOnlyList<IPrintStatusWriteQueueRow> GetLatestByItemForStatus(PrintStatusEnum target) =>
 		_dbSet
-			.Where(r => r.State != PrintStatusWriteQueueState.Done)
+			.Where(r => r.State != PrintStatusWriteQueueState.Succeeded)
 			.OrderByDescending(r => r.Enqueued)
 			.AsEnumerable() // SQLite-safe materialization before grouping
 			.GroupBy(r => r.OrderItemId)
@@ -77,12 +77,12 @@ public class PrintStatusWriteQueueRepository : IPrintStatusWriteQueueRepository
 			.ToList();
 
 	/// <summary>
-	/// Only ReadyToSend rows are returned, oldest first; an unknown item yields an empty list.
+	/// Only Pending rows are returned, oldest first; an unknown item yields an empty list.
 	/// </summary>
 	public IReadOnlyList<IPrintStatusWriteQueueRow> GetPendingForItem(long orderItemId) =>
 		_dbSet
 			.Where(r => r.OrderItemId == orderItemId
-				&& r.State == PrintStatusWriteQueueState.ReadyToSend)
+				&& r.State == PrintStatusWriteQueueState.Pending)
 			.OrderBy(r => r.Enqueued)
 			.Cast<IPrintStatusWriteQueueRow>()
 			.ToList();

@@ -21,7 +21,7 @@ public class ShopSyncCursorRepository : EntityRepository<ShopSyncCursor>, IShopS
     {
     }
 
-    public override ShopSyncCursor New() => new();
+    public override ShopSyncCursor New() => new() { EntityType = string.Empty, Direction = SyncDirection.None };
 
     IShopSyncCursor IEntityRepository<IShopSyncCursor>.New() => New();
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ixnezo.Application.rennovia.Common.Data.Context;
 using Ixnezo.Application.rennovia.Common.Data.Entities;
-using Ixnezo.Application.rennovia.Common.Data.Itfc.Diagnostics;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;
@@ -33,7 +32,7 @@ namespace Ixnezo.Application.rennovia.Common.Data.Repositories
         /// </summary>
         public override SyncSession New()
         {
-            return new SyncSession();
+            return new SyncSession { Status = SyncStatus.Running, SyncType = SyncType.Incremental, SyncDirection = SyncDirection.None };
         }
 
         #region IEntityRepository<ISyncSession> explicit implementations

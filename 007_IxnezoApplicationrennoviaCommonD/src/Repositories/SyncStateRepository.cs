@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Ixnezo.Application.rennovia.Common.Data.Context;
 using Ixnezo.Application.rennovia.Common.Data.Entities;
-using Ixnezo.Application.rennovia.Common.Data.Itfc.Diagnostics;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;
@@ -33,7 +32,7 @@ namespace Ixnezo.Application.rennovia.Common.Data.Repositories
         /// </summary>
         public override SyncState New()
         {
-            return new SyncState();
+            return new SyncState { SessionId = 0, Status = SyncStatus.Running };
         }
 
         #region IEntityRepository<ISyncState> explicit implementations

@@ -6,7 +6,6 @@ using System.Linq;
 using Ixnezo.Application.rennovia.Common.Data.Context;
 using Ixnezo.Application.rennovia.Common.Data.Entities;
 using Ixnezo.Application.rennovia.Common.Data.Entities.Base;
-using Ixnezo.Application.rennovia.Common.Data.Itfc.Diagnostics;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities.Base;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;

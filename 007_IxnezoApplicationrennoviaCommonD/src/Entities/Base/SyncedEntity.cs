@@ -1,9 +1,10 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities.Base;
 
 namespace Ixnezo.Application.rennovia.Common.Data.Entities.Base
 {
-    public abstract class SyncedEntity: TrackedEntity
+    public abstract class SyncedEntity: TrackedEntity, ISyncedEntity
     {
         public string? ExtRef { get; set; }
         public DateTime? LastSynced { get; set; }

@@ -1,9 +1,10 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities.Base;
 
 namespace Ixnezo.Application.rennovia.Common.Data.Entities.Base
 {
-    public abstract class TrackedEntity: IdEntity
+    public abstract class TrackedEntity: IdEntity, ITrackedEntity
     {
         /// <summary>
         /// Set to the current UTC time when constructed; Changed stays null until assigned.
