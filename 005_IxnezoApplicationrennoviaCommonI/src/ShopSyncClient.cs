@@ -44,7 +44,7 @@ public sealed class ShopSyncClient : IShopSyncClient, IDisposable
     private readonly bool _ownsHttpClient;
     private readonly ILoggerFactory _loggerFactory;
 
-    public IPingClient Ping { get; }
+    public IPingClient Health { get; }
     public IProductClient Products { get; }
     public IProductCategoryClient ProductCategories { get; }
     public IProductAttributeClient ProductAttributes { get; }
@@ -84,7 +84,7 @@ public sealed class ShopSyncClient : IShopSyncClient, IDisposable
         // alone.
         var policy = retryPolicy ?? new DefaultRetryPolicy();
 
-        Ping = new PingClient(_httpClient, serializerOptions, policy, _loggerFactory.CreateLogger<PingClient>());
+        Health = new PingClient(_httpClient, serializerOptions, policy, _loggerFactory.CreateLogger<PingClient>());
         Products = new ProductClient(_httpClient, serializerOptions, policy, _loggerFactory.CreateLogger<ProductClient>());
         ProductCategories = new ProductCategoryClient(_httpClient, serializerOptions, policy, _loggerFactory.CreateLogger<ProductCategoryClient>());
         ProductAttributes = new ProductAttributeClient(_httpClient, serializerOptions, policy, _loggerFactory.CreateLogger<ProductAttributeClient>());
@@ -148,6 +148,10 @@ public sealed class ShopSyncClient : IShopSyncClient, IDisposable
     private static HttpClient CreateHttpClient(IShopApiOptions options)
     {
         var handler = new HttpClientHandler();
+        if (!options.VerifyServerCertificate)
+        {
+            handler.ServerCertificateCustomValidationCallback = static (_, _, _, _) => true;
+        }
 
         // disposeHandler true makes disposing the client also dispose the handler created above.
         var client = new HttpClient(handler, disposeHandler: true);

@@ -46,14 +46,14 @@ public abstract class BaseRestClient
         CancellationToken ct) where TValue : IDto, new()
     {
         // POST is marked non-idempotent, so 5xx replies are not retried for it.
-        return SendValueAsync<TValue>(HttpMethod.Post, relativePath, JsonContent.Create(body, options: JsonOptions),
+        return SendValueAsync<TValue>(HttpMethod.Post, relativePath, () => JsonContent.Create(body, options: JsonOptions),
             false, ct);
     }
 
     protected Task<IValueResult<TValue>> PutAsync<TValue, TBody>(string relativePath, TBody body, CancellationToken ct)
         where TValue : IDto, new()
     {
-        return SendValueAsync<TValue>(HttpMethod.Put, relativePath, JsonContent.Create(body, options: JsonOptions),
+        return SendValueAsync<TValue>(HttpMethod.Put, relativePath, () => JsonContent.Create(body, options: JsonOptions),
             true, ct);
     }
 
@@ -64,9 +64,10 @@ public abstract class BaseRestClient
     }
 
     protected async Task<IValueResult<TValue>> SendValueAsync<TValue>(HttpMethod method, string relativePath,
-        HttpContent? content, bool isIdempotent, CancellationToken ct) where TValue : IDto, new()
+        Func<HttpContent>? contentFactory, bool isIdempotent, CancellationToken ct,
+        IEnumerable<KeyValuePair<string, string>>? headers = null) where TValue : IDto, new()
     {
-        var result = await SendWithRetryAsync<TValue>(method, relativePath, content, isIdempotent, ct);
+        var result = await SendWithRetryAsync<TValue>(method, relativePath, contentFactory, isIdempotent, ct, headers);
         if (result.TransportError is not null)
         {
             return ValueResult<TValue>.Failure(new[] { result.TransportError });
@@ -89,9 +90,9 @@ public abstract class BaseRestClient
     }
 
     protected async Task<IValuesResult<TValue>> SendListAsync<TValue>(HttpMethod method, string relativePath,
-        HttpContent? content, bool isIdempotent, CancellationToken ct) where TValue : IDto, new()
+        Func<HttpContent>? contentFactory, bool isIdempotent, CancellationToken ct) where TValue : IDto, new()
     {
-        var result = await SendWithRetryAsync<List<TValue>>(method, relativePath, content, isIdempotent, ct);
+        var result = await SendWithRetryAsync<List<TValue>>(method, relativePath, contentFactory, isIdempotent, ct);
         if (result.TransportError is not null)
         {
             return ValuesResult<TValue>.Failure(new[] { result.TransportError });
@@ -117,8 +118,8 @@ public abstract class BaseRestClient
     /// placeholder status when every transport attempt failed.
     /// </summary>
     protected async Task<(HttpStatusCode StatusCode, ApiEnvelopeDto<TValue>? Envelope, IError? TransportError)>
-        SendWithRetryAsync<TValue>(HttpMethod method, string relativePath, HttpContent? content,
-            bool isIdempotent, CancellationToken ct)
+        SendWithRetryAsync<TValue>(HttpMethod method, string relativePath, Func<HttpContent>? contentFactory,
+            bool isIdempotent, CancellationToken ct, IEnumerable<KeyValuePair<string, string>>? headers = null)
     {
         var attempt = 0;
         IError? lastTransportError;
@@ -130,12 +131,17 @@ public abstract class BaseRestClient
             var statusCode = 0;
             try
             {
-                // A fresh request message per attempt, because an HttpRequestMessage cannot be
-                // sent twice; the same content object is reused across attempts.
+                // A fresh request message and content per attempt, because an HttpRequestMessage
+                // cannot be sent twice and disposing it also disposes its content.
                 using var request = new HttpRequestMessage(method, relativePath);
-                if (content is not null)
+                if (contentFactory is not null)
                 {
-                    request.Content = content;
+                    request.Content = contentFactory();
+                }
+
+                foreach (var (name, value) in headers ?? [])
+                {
+                    request.Headers.TryAddWithoutValidation(name, value);
                 }
 
                 // Only headers are awaited here; the body is read later by ApiEnvelopeReader, so

@@ -1,5 +1,5 @@
 /*
- * Converts OrderStatus values to their enum names and back, with Received as the fallback when the
+ * Converts OrderStatus values to their enum names and back, with Concept as the fallback when the
  * text is empty or cannot be parsed.
  */
 namespace Ixnezo.Application.rennovia.Common.Integration.Mappings;
@@ -15,14 +15,14 @@ public static class OrderStatusMapper
     public static string ToWire(OrderStatus pmStatus) => pmStatus.ToString();
 
     /// <summary>
-    /// Returns <see cref="OrderStatus.Received"/> for unknown/empty wire status.
+    /// Returns <see cref="OrderStatus.Concept"/> for unknown/empty wire status.
     /// </summary>
     public static OrderStatus FromWire(string? wireStatus)
     {
-        if (string.IsNullOrEmpty(wireStatus)) return OrderStatus.Received;
-        // Parsing ignores case, so received maps to Received.
+        if (string.IsNullOrEmpty(wireStatus)) return OrderStatus.Concept;
+        // Parsing ignores case, so processing maps to Processing.
         return Enum.TryParse<OrderStatus>(wireStatus, ignoreCase: true, out var parsed)
             ? parsed
-            : OrderStatus.Received;
+            : OrderStatus.Concept;
     }
 }

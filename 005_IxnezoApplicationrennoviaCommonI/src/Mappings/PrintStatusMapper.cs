@@ -21,11 +21,11 @@ public static class PrintStatusMapper
     /// </summary>
     public static string ToWire(PrintStatusEnum status) => status switch
     {
-        PrintStatusEnum.Pending => WirePending,
-        PrintStatusEnum.InPrint => WireIn,
-        PrintStatusEnum.Done    => WireDone,
-        PrintStatusEnum.Skipped => WireSkip,
-        _                       => WirePending,
+        PrintStatusEnum.PendingPrint => WirePending,
+        PrintStatusEnum.InPrint      => WireIn,
+        PrintStatusEnum.DonePrint    => WireDone,
+        PrintStatusEnum.SkipPrint    => WireSkip,
+        _                            => WirePending,
     };
 
     /// <summary>
@@ -34,10 +34,10 @@ public static class PrintStatusMapper
     /// </summary>
     public static PrintStatusEnum FromWire(string? wire) => wire switch
     {
-        WirePending => PrintStatusEnum.Pending,
+        WirePending => PrintStatusEnum.PendingPrint,
         WireIn      => PrintStatusEnum.InPrint,
-        WireDone    => PrintStatusEnum.Done,
-        WireSkip    => PrintStatusEnum.Skipped,
-        _           => PrintStatusEnum.Pending,
+        WireDone    => PrintStatusEnum.DonePrint,
+        WireSkip    => PrintStatusEnum.SkipPrint,
+        _           => PrintStatusEnum.PendingPrint,
     };
 }

@@ -214,5 +214,17 @@ namespace Ixnezo.Application.rennovia.Common.Integration.Mappings
                 .ForMember(d => d.Format, m => m.MapFrom(s => s.Format))
                 .ForMember(d => d.Transient, m => m.Ignore());
         }
+
+        /// <summary>Enum member by name, case-insensitive; empty or unknown text gives the default member.</summary>
+        private static T ParseEnum<T>(string? value) where T : struct, Enum
+            => Enum.TryParse<T>(value, ignoreCase: true, out var parsed) ? parsed : default;
+
+        /// <summary>Reads the round-trip "o" text the forward map writes; empty or unparseable text gives null.</summary>
+        private static DateTime? ParseDate(string? value)
+            => DateTime.TryParse(value, System.Globalization.CultureInfo.InvariantCulture,
+                System.Globalization.DateTimeStyles.RoundtripKind, out var parsed) ? parsed : null;
+
+        /// <summary>A missing wire date becomes DateTime.MinValue on the non-nullable data field.</summary>
+        private static DateTime Dt(DateTime? value) => value ?? default;
     }
 }
