@@ -19,6 +19,10 @@ public interface IUpdateOptions
     string PublicKeyPem { get; }
     int HttpTimeoutSeconds { get; }
     /// <summary>
+    /// StagingDir is the folder downloaded packages are written to before install.
+    /// </summary>
+    string StagingDir { get; }
+    /// <summary>
     /// SkippedVersions lists versions the user chose not to install.
     /// </summary>
     IReadOnlyList<string> SkippedVersions { get; }

@@ -56,15 +56,15 @@ public static class ProtectionValueCodec
 
         var segments = new List<string>(3);
 
-        // Inputs for a disabled method are dropped even when present: with only ProtectByRole set,
+        // Inputs for a disabled method are dropped even when present: with only Role set,
         // roles ["customer"] and users [5] encode to "r=customer".
-        if ((methods & ProtectionMethods.ProtectByAccessPassword) != 0 && payload.Passwords.Count > 0)
+        if ((methods & ProtectionMethods.Password) != 0 && payload.Passwords.Count > 0)
             segments.Add(PasswordSegmentPrefix + string.Join(',', payload.Passwords.Select(EscapeItem)));
 
-        if ((methods & ProtectionMethods.ProtectByRole) != 0 && payload.Roles.Count > 0)
+        if ((methods & ProtectionMethods.Role) != 0 && payload.Roles.Count > 0)
             segments.Add(RoleSegmentPrefix + string.Join(',', payload.Roles.Select(EscapeItem)));
 
-        if ((methods & ProtectionMethods.ProtectByUser) != 0 && payload.UserIds.Count > 0)
+        if ((methods & ProtectionMethods.User) != 0 && payload.UserIds.Count > 0)
             segments.Add(UserSegmentPrefix + string.Join(',', payload.UserIds.Select(id => id.ToString(CultureInfo.InvariantCulture))));
 
         // No emitted segment joins to the empty string, which is what a rule with no stored inputs

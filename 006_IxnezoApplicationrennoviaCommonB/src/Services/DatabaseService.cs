@@ -58,7 +58,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                 {
                     _databaseHelper.EnsureDatabaseCreatedAndMigrated();
                     Logger.LogInformation("Database ensured successfully");
-                    return Result.Ok;
+                    return new Result();
                 }
                 catch (Exception ex)
                 {
@@ -151,7 +151,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                     Logger.LogInformation("Database moved successfully to: {Location}", newDatabaseLocation);
                     Logger.LogWarning("Note: Application configuration must be updated to use the new database location");
 
-                    return Result.Ok;
+                    return new Result();
                 }
                 catch (Exception ex)
                 {
@@ -184,7 +184,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                 {
                     _databaseHelper.OptimizeDatabase();
                     Logger.LogInformation("Database optimized successfully");
-                    return Result.Ok;
+                    return new Result();
                 }
                 catch (Exception ex)
                 {
@@ -243,7 +243,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                     _databaseHelper.BackupDatabase(backupFilePath);
 
                     Logger.LogInformation("Database backup created successfully at: {BackupPath}", backupFilePath);
-                    return Result.Ok;
+                    return new Result();
                 }
                 catch (Exception ex)
                 {
@@ -323,7 +323,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                     Logger.LogWarning("Application should be restarted to refresh database connections");
 
 
-                    return Result.Ok;
+                    return new Result();
                 }
                 catch (Exception ex)
                 {

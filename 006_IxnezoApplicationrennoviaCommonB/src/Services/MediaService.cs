@@ -512,7 +512,7 @@ public class MediaService : BaseService, IMediaService
                 if (media == null)
                 {
                     Logger.LogWarning("Media with ID {MediaId} not found, skipping", mediaId);
-                    errors.Add(new Error($"Media with ID {mediaId} not found", 1000));
+                    errors.Add(new Error($"Media with ID {mediaId} not found", 1000, ErrorLevelEnum.Warning));
                     continue;
                 }
 
@@ -524,7 +524,7 @@ public class MediaService : BaseService, IMediaService
                         mediaId, media.SourceMediaId.Value);
                     errors.Add(new Error(
                         $"Media with ID {mediaId} (FileName={media.FileName}) has SourceMediaId={media.SourceMediaId.Value}, cannot assign derived media to category",
-                        4003));
+                        4003, ErrorLevelEnum.Warning));
                     continue;
                 }
 
@@ -544,7 +544,7 @@ public class MediaService : BaseService, IMediaService
                 assignedMedias.Count, mediaCategoryId, errors.Count);
 
             // Връщане на резултат с възникнали грешки (или пълен успех ако няма грешки)
-            return new ValuesResult<MediaDto>(assignedMedias, success: true, errors: errors);
+            return new ValuesResult<MediaDto>(assignedMedias, isSuccess: true, errors: errors);
                                               
         }, nameof(AssignMediasToCategory));
     }
@@ -582,7 +582,7 @@ public class MediaService : BaseService, IMediaService
 
         // First, find all direct children (derived media)
         // We need to recursively visit each child.
-        foreach (var derived in _mediaRepository.GetDerived(mediaId, new Paging(0, 0), includeRelated: false))
+        foreach (var derived in _mediaRepository.GetDerived(mediaId, new Paging(0, 0), includeTransient: false))
         {
             CollectMediaTreeForDeletion(derived.Id, result);
         }

@@ -29,7 +29,7 @@ public class PrintJobService : BaseService, IPrintJobService
   {
     // A new job must arrive with Id 0; any other value is rejected as a business failure.
     if (dto.Id != 0)
-      throw new CodeException((int)ErrorCode.BusinessFailed, "Id must be 0 for new print jobs");
+      throw new CodeException(4003, "Id must be 0 for new print jobs");
 
     IPrintJob entity = _repository.New();
     Mapper.Map<PrintJobDto, PrintJob>(dto, (PrintJob)entity);
@@ -48,11 +48,11 @@ public class PrintJobService : BaseService, IPrintJobService
   public IValueResult<PrintJobDto> Modify(PrintJobDto dto) => Operation(() =>
   {
     if (dto.Id <= 0)
-      throw new CodeException((int)ErrorCode.BusinessFailed, "Id must be > 0 for modify");
+      throw new CodeException(4003, "Id must be > 0 for modify");
 
     IPrintJob? entity = _repository.Get(dto.Id);
     if (entity == null)
-      throw new CodeException((int)ErrorCode.EntityNotFound, $"PrintJob Id={dto.Id}");
+      throw new CodeException(1000, $"PrintJob Id={dto.Id}");
 
     // Carry the stored creation time onto the incoming data before mapping, so the map cannot
     // overwrite the stored Created with whatever the caller sent.

@@ -42,9 +42,9 @@ public class TransientSessionService : BaseService, ITransientSessionService
                 var session = new SyncSession
                 {
                     Created = DateTime.Now,
-                    Status = SyncStatus.Pending,
+                    Status = SyncStatus.Running,
                     SyncType = SyncType.Transient,
-                    SyncDirection = SyncDirection.Upload
+                    SyncDirection = SyncDirection.ToProd
                 };
 
                 _context.SyncSessions.Add(session);
@@ -116,7 +116,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
 
                 Logger.LogInformation($"Transient session {sessionId} committed successfully");
 
-                return Result.Ok;
+                return new Result();
             }
             catch (CodeException)
             {
@@ -166,9 +166,9 @@ public class TransientSessionService : BaseService, ITransientSessionService
                     _context.SyncStates.RemoveRange(transientStates);
                 }
 
-                // A rolled-back session stays in the table with status Error and a fixed message.
+                // A rolled-back session stays in the table with status Failed and a fixed message.
                 // It is deleted only by Close or CleanupAll.
-                session.Status = SyncStatus.Error;
+                session.Status = SyncStatus.Failed;
                 session.ErrorMessage = "Session rolled back";
                 _context.SaveChanges();
 
@@ -179,7 +179,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
 
                 Logger.LogInformation($"Transient session {sessionId} rolled back successfully");
 
-                return Result.Ok;
+                return new Result();
             }
             catch (CodeException)
             {
@@ -227,7 +227,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
 
                 Logger.LogInformation($"Transient session {sessionId} closed successfully");
 
-                return Result.Ok;
+                return new Result();
             }
             catch (CodeException)
             {
@@ -283,7 +283,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
                 {
                     SessionId = sessionId,
                     Created = DateTime.Now,
-                    Status = SyncStatus.Pending
+                    Status = SyncStatus.Running
                 };
 
                 _context.SyncStates.Add(state);
@@ -428,7 +428,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
                 if (!transientSessions.Any())
                 {
                     Logger.LogInformation("No transient sessions to cleanup");
-                    return Result.Ok;
+                    return new Result();
                 }
 
                 Logger.LogInformation($"Found {transientSessions.Count} transient session(s) to cleanup");
@@ -477,7 +477,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
 
                 Logger.LogInformation("All transient sessions cleaned up successfully");
 
-                return Result.Ok;
+                return new Result();
             }
             catch (Exception ex)
             {

@@ -11,6 +11,7 @@ using Ixnezo.Application.rennovia.Common.Business.Itfc.Services;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint.Dtos;
 using Ixnezo.Application.rennovia.Common.Data.Entities;
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.Entities;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities;
@@ -77,8 +78,8 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
         // percent fields written under the same lock.
         lock (_stateLock)
         {
-            IShopSyncCursor? cCategories = _cursorRepo.GetCursor(EntityProductCategory, SyncDirection.PullFromUpstream);
-            IShopSyncCursor? cOrders = _cursorRepo.GetCursor(EntityOrder, SyncDirection.PullFromUpstream);
+            IShopSyncCursor? cCategories = _cursorRepo.GetCursor(EntityProductCategory, SyncDirection.FromProd);
+            IShopSyncCursor? cOrders = _cursorRepo.GetCursor(EntityOrder, SyncDirection.FromProd);
             return new OrderPrintPullStatusDto
             {
                 IsRunning = _isRunning,
@@ -95,6 +96,40 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
 
     public async Task<IValueResult<OrderPrintPullReportDto>> PullAsync(bool forceFullPull = false, CancellationToken ct = default)
     {
+        lock (_stateLock)
+        {
+            _isRunning = true;
+        }
+
+        bool succeeded = false;
+        string? error = null;
+        try
+        {
+            IValueResult<OrderPrintPullReportDto> result = await PullCoreAsync(forceFullPull, ct);
+            succeeded = result.IsSuccess;
+            error = result.Errors.FirstOrDefault()?.Message;
+            return result;
+        }
+        catch (Exception ex)
+        {
+            error = ex.Message;
+            throw;
+        }
+        finally
+        {
+            lock (_stateLock)
+            {
+                _isRunning = false;
+                _lastRunFinished = DateTime.UtcNow;
+                _lastRunSucceeded = succeeded;
+                _lastError = error;
+            }
+        }
+    }
+
+    private async Task<IValueResult<OrderPrintPullReportDto>> PullCoreAsync(bool forceFullPull, CancellationToken ct)
+    {
+        DateTime startedAt = DateTime.UtcNow;
         // Probe upstream first so the operator gets a clear error instead of a confusing crash
         // halfway through.
         IValueResult<Integration.Itfc.Dtos.Health.PingDto> ping = await _shopClient.Health.PingAsync(ct);
@@ -104,7 +139,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
         {
             string reason = string.Join("; ", ping.Errors.Select(e => e.Message));
             Logger.LogWarning("Shop /health failed: {Reason}", reason);
-            return new ValueResult<OrderPrintPullReportDto>(error: new Error { Message = $"Cannot reach shop: {reason}" });
+            return ValueResult<OrderPrintPullReportDto>.Failure([new Error($"Cannot reach shop: {reason}", ErrorCodes.Integration.TransportError, ErrorLevelEnum.Error)]);
         }
 
         Logger.LogInformation(
@@ -117,12 +152,15 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
         int linked = LinkTreeParents(parentLinks);
         (int orderCount, int itemCount) = await PullProcessingOrdersAsync(forceFullPull, ct);
 
-        return new ValueResult<OrderPrintPullReportDto>(value: new OrderPrintPullReportDto
+        return ValueResult<OrderPrintPullReportDto>.Success(new OrderPrintPullReportDto
         {
+            StartedAt = startedAt,
+            FinishedAt = DateTime.UtcNow,
             CategoriesPulled = pulled,
-            CategoryLinksSet = linked,
+            TreeNodesLinked = linked,
             OrdersPulled = orderCount,
             OrderItemsPulled = itemCount,
+            Succeeded = true,
         });
     }
 
@@ -132,6 +170,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
         int page = 0;
         DateTime? mostRecent = null;
         var parentLinks = new List<(string Child, string Parent)>();
+        DateTime? since = forceFullPull ? null : _cursorRepo.GetCursor(EntityProductCategory, SyncDirection.FromProd)?.LastSynced;
 
         while (true)
         {
@@ -139,8 +178,8 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
             // re-reads the same range.
             ct.ThrowIfCancellationRequested();
 
-            var paging = new Paging(pageNumber: page, pageSize: PageSize);
-            var filter = new ProductCategoryListQueryDto();
+            var paging = new Paging(page: page, pageSize: PageSize);
+            var filter = new ProductCategoryListQueryDto { SyncedSince = since };
             IValuesResult<ProductCategorySyncDto> batch = await _shopClient.ProductCategories.GetAsync(paging, filter, ct);
 
             // A failed page ends paging but keeps everything already pulled. The cursor still
@@ -171,8 +210,8 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
                 // miss is a fresh entity created. If a repository returns something that is not a
                 // ProductCategory, the row is skipped.
                 ProductCategory? existing =
-                    (_categoryRepo.GetByExtRef(extRef, withTracking: true) ??
-                    (string.IsNullOrEmpty(wire.Code) ? null : _categoryRepo.GetByCode(wire.Code, withTracking: true))) as ProductCategory ??
+                    (_categoryRepo.GetByExtRef(extRef, includeTransient: true) ??
+                    (string.IsNullOrEmpty(wire.Code) ? null : _categoryRepo.GetByCode(wire.Code, includeTransient: true))) as ProductCategory ??
                     _categoryRepo.New() as ProductCategory;
 
                 if (existing is not null)
@@ -238,7 +277,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
         // mid-pull never moves it.
         if (pulled > 0)
         {
-            _cursorRepo.SetCursor(EntityProductCategory, SyncDirection.PullFromUpstream, mostRecent ?? DateTime.UtcNow);
+            _cursorRepo.SetCursor(EntityProductCategory, SyncDirection.FromProd, mostRecent ?? DateTime.UtcNow, null);
         }
 
         return (pulled, parentLinks);
@@ -246,7 +285,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
 
     private void EnsureTreeNodeFor(ProductCategory category)
     {
-        IProductTree? existing = _treeRepo.GetByCategory(category.Id, withTracking: true);
+        IProductTree? existing = _treeRepo.GetByCategory(category.Id, includeTransient: true);
         if (existing is not null)
         {
             return;
@@ -264,15 +303,15 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
         int linked = 0;
         foreach ((string childRef, string parentRef) in pairs)
         {
-            IProductCategory? child = _categoryRepo.GetByExtRef(childRef, withTracking: true);
-            IProductCategory? parent = _categoryRepo.GetByExtRef(parentRef, withTracking: true);
+            IProductCategory? child = _categoryRepo.GetByExtRef(childRef, includeTransient: true);
+            IProductCategory? parent = _categoryRepo.GetByExtRef(parentRef, includeTransient: true);
             if (child is null || parent is null)
             {
                 continue;
             }
 
-            IProductTree? childNode = _treeRepo.GetByCategory(child.Id, withTracking: true);
-            IProductTree? parentNode = _treeRepo.GetByCategory(parent.Id, withTracking: true);
+            IProductTree? childNode = _treeRepo.GetByCategory(child.Id, includeTransient: true);
+            IProductTree? parentNode = _treeRepo.GetByCategory(parent.Id, includeTransient: true);
             if (childNode is null || parentNode is null)
             {
                 continue;
@@ -312,7 +351,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
         // `since` is the cursor lower-bound: only orders that have been modified since the last
         // successful pull. `processing` is the status filter so we don't pull every completed
         // / refunded / cancelled order every cycle.
-        IShopSyncCursor? cursor = forceFullPull ? null : _cursorRepo.GetCursor(EntityOrder, SyncDirection.PullFromUpstream);
+        IShopSyncCursor? cursor = forceFullPull ? null : _cursorRepo.GetCursor(EntityOrder, SyncDirection.FromProd);
         DateTime? since = cursor?.LastSynced;
 
         var query = new OrderListQueryDto
@@ -325,7 +364,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
         {
             ct.ThrowIfCancellationRequested();
 
-            var paging = new Paging(pageNumber: page, pageSize: PageSize);
+            var paging = new Paging(page: page, pageSize: PageSize);
             IValuesResult<OrderSyncDto> batch = await _shopClient.Orders.GetAsync(paging, query, ct);
 
             if (!batch.IsSuccess)
@@ -366,7 +405,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
                         // have it locally.
                         if (!string.IsNullOrEmpty(i.ProductCategoryExtRef))
                         {
-                            IProductCategory? cat = _categoryRepo.GetByExtRef(i.ProductCategoryExtRef, withTracking: true);
+                            IProductCategory? cat = _categoryRepo.GetByExtRef(i.ProductCategoryExtRef, includeTransient: true);
                             if (cat is not null)
                             {
                                 itemDto.ProductCategoryId = cat.Id;
@@ -411,7 +450,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
 
         if (orders > 0)
         {
-            _cursorRepo.SetCursor(EntityOrder, SyncDirection.PullFromUpstream, mostRecent ?? DateTime.UtcNow);
+            _cursorRepo.SetCursor(EntityOrder, SyncDirection.FromProd, mostRecent ?? DateTime.UtcNow, null);
         }
 
         return (orders, items);

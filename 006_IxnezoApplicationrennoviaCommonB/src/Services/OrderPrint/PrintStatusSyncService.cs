@@ -9,6 +9,8 @@
 using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint.Dtos;
+using Ixnezo.Application.rennovia.Common.Data.Entities;
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Entities;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;
@@ -30,7 +32,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.OrderPrint;
 ///     yet attempted. <see cref="DrainAsync"/> picks these up.</description></item>
 ///   <item><description><see cref="PrintStatusWriteQueueState.InFlight"/> — claimed by
 ///     a sweep while the PUT is under way.</description></item>
-///   <item><description><see cref="PrintStatusWriteQueueState.Drained"/> — receiver
+///   <item><description><see cref="PrintStatusWriteQueueState.Succeeded"/> — receiver
 ///     accepted the update.</description></item>
 ///   <item><description><see cref="PrintStatusWriteQueueState.Failed"/> — the receiver
 ///     returned a non-transient error. Manual operator pass needed.</description></item>
@@ -141,6 +143,47 @@ public class PrintStatusSyncService : IPrintStatusSyncService
         return ValueResult<PrintStatusSyncReportDto>.Success(report);
     }
 
+    /// <inheritdoc />
+    public IValueResult<ValueDto<long>> Enqueue(long orderItemId, long orderWpId, long itemWpId, PrintStatusEnum target, string source)
+    {
+        try
+        {
+            long id = _queueRepo.Add(new PrintStatusWriteQueueRow
+            {
+                OrderItemId  = orderItemId,
+                OrderWpId    = orderWpId,
+                ItemWpId     = itemWpId,
+                TargetStatus = target,
+                Source       = source,
+                Enqueued     = DateTime.UtcNow,
+                State        = PrintStatusWriteQueueState.Pending,
+            });
+            return ValueResult<ValueDto<long>>.Success(new ValueDto<long>(id));
+        }
+        catch (Exception ex)
+        {
+            _logger?.LogWarning(ex, "Enqueue for OrderItem {Id} failed", orderItemId);
+            return ValueResult<ValueDto<long>>.Failure(ex);
+        }
+    }
+
+    /// <inheritdoc />
+    public IResult Retry(long queueRowId)
+    {
+        var row = _queueRepo.Get(queueRowId);
+        if (row is null)
+        {
+            return Result.Failure([new Error($"Queue row {queueRowId} not found", ErrorCodes.Data.DataNotFound, ErrorLevelEnum.Error)]);
+        }
+
+        // Attempts is cleared so the next drain sends the row at once instead of waiting out its
+        // backoff window.
+        row.State    = PrintStatusWriteQueueState.Pending;
+        row.Attempts = 0;
+        _queueRepo.Update(row);
+        return Result.Ok;
+    }
+
     private void ApplyOutcome(
         IPrintStatusWriteQueueRow            row,
         IValueResult<Integration.Itfc.Dtos.OrderItems.OrderItemSyncDto> putResult,
@@ -148,7 +191,7 @@ public class PrintStatusSyncService : IPrintStatusSyncService
     {
         if (putResult.IsSuccess)
         {
-            row.State        = PrintStatusWriteQueueState.Drained;
+            row.State        = PrintStatusWriteQueueState.Succeeded;
             row.LastError    = null;
             report.Drained++;
             return;

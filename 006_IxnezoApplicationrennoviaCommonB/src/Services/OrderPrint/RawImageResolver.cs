@@ -4,7 +4,7 @@
  * configured set. It groups their full paths, case-insensitively, by file name without extension,
  * and the finished map is swapped in under a lock. Resolve reduces an image URL to a stem with
  * DeriveStem, while ResolveByStem takes a stem directly; both build the index on first use and
- * report NotFound, Ambiguous or Found. RefreshAsync reruns the same build on a thread-pool thread.
+ * report MissingRaw, Ambiguous or Matched. RefreshAsync reruns the same build on a thread-pool thread.
  */
 using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Helpers;
@@ -75,7 +75,7 @@ public class RawImageResolver : IPrintRawIndex
 
         if (string.IsNullOrWhiteSpace(thumbUrl))
         {
-            return new PrintRawMatchDto { State = PrintRawMatchState.NoProviderImageId };
+            return new PrintRawMatchDto { State = PrintRawMatchState.MissingThumb };
         }
 
         var stem = DeriveStem(thumbUrl);
@@ -83,7 +83,7 @@ public class RawImageResolver : IPrintRawIndex
         // as a missing URL.
         if (stem is null)
         {
-            return new PrintRawMatchDto { State = PrintRawMatchState.NoProviderImageId };
+            return new PrintRawMatchDto { State = PrintRawMatchState.MissingThumb };
         }
 
         return LookupStem(stem);
@@ -95,7 +95,7 @@ public class RawImageResolver : IPrintRawIndex
         EnsureBuilt();
         if (string.IsNullOrWhiteSpace(stem))
         {
-            return new PrintRawMatchDto { State = PrintRawMatchState.NoProviderImageId };
+            return new PrintRawMatchDto { State = PrintRawMatchState.MissingThumb };
         }
         // Only surrounding whitespace is removed here; unlike Resolve, no resize suffix is
         // stripped, so the stem must match the raw file name as indexed.
@@ -120,7 +120,7 @@ public class RawImageResolver : IPrintRawIndex
 
         if (matches is null || matches.Count == 0)
         {
-            return new PrintRawMatchDto { Stem = stem, State = PrintRawMatchState.NotFound };
+            return new PrintRawMatchDto { Stem = stem, State = PrintRawMatchState.MissingRaw };
         }
 
         // Two or more paths with the same stem, for example the same name in two roots or with two
@@ -140,7 +140,7 @@ public class RawImageResolver : IPrintRawIndex
         return new PrintRawMatchDto
         {
             Stem         = stem,
-            State        = PrintRawMatchState.Found,
+            State        = PrintRawMatchState.Matched,
             ResolvedPath = matches[0],
             Candidates   = matches.ToList(),
         };

@@ -4,7 +4,9 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Update;
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Exceptions;
 
 namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
 {
@@ -22,7 +24,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
             CancellationToken ct = default)
         {
             if (!File.Exists(filePath))
-                return Result.Failure($"File not found: {filePath}");
+                return Result.Failure(new FileNotFoundException($"File not found: {filePath}", filePath));
 
             byte[] hash;
             await using (var fs = File.OpenRead(filePath))
@@ -37,23 +39,23 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
             // Hex from Convert.ToHexString is uppercase; the comparison ignores case so a
             // lowercase manifest hash still matches.
             if (!string.Equals(actualHex, expectedSha256, StringComparison.OrdinalIgnoreCase))
-                return Result.Failure(
-                    $"SHA-256 mismatch. Expected {expectedSha256}, but file hashed to {actualHex}");
+                return Result.Failure(new CodeException(ErrorCodes.Update.HashMismatch,
+                    $"SHA-256 mismatch. Expected {expectedSha256}, but file hashed to {actualHex}"));
 
             byte[] signature;
             try { signature = Convert.FromBase64String(base64Signature); }
-            catch (Exception ex) { return Result.Failure($"Signature decode failed: {ex.Message}"); }
+            catch (Exception ex) { return Result.Failure(new CodeException(ErrorCodes.Update.InvalidSignature, $"Signature decode failed: {ex.Message}")); }
 
             using var rsa = RSA.Create();
             try { rsa.ImportFromPem(publicKeyPem); }
-            catch (Exception ex) { return Result.Failure($"Public key decode failed: {ex.Message}"); }
+            catch (Exception ex) { return Result.Failure(new CodeException(ErrorCodes.Update.InvalidSignature, $"Public key decode failed: {ex.Message}")); }
 
             // Signer and verifier must both use SHA-256 with PSS padding; a key or signature made
             // with PKCS#1 v1.5 padding fails here.
             var ok = rsa.VerifyData(hash, signature, HashAlgorithmName.SHA256, RSASignaturePadding.Pss);
             return ok
-                ? Result.Success("File verified: hash matches, signature valid.")
-                : Result.Failure("Signature verification FAILED. Update rejected.");
+                ? Result.Ok
+                : Result.Failure(new CodeException(ErrorCodes.Update.InvalidSignature, "Signature verification FAILED. Update rejected."));
         }
     }
 }

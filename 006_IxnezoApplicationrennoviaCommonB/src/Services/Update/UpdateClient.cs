@@ -7,7 +7,9 @@ using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Update;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Update.Dtos;
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Exceptions;
 
 namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
 {
@@ -42,13 +44,13 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
 
                 // Deserializing the JSON literal null yields null rather than an exception, so it
                 // is handled here.
-                if (dto == null) return ValueResult<UpdateManifestDto>.Failure("Empty manifest.");
+                if (dto == null) return ValueResult<UpdateManifestDto>.Failure(new CodeException(ErrorCodes.Update.MalformedManifest, "Empty manifest."));
                 return ValueResult<UpdateManifestDto>.Success(dto);
             }
             catch (Exception ex)
             {
                 _logger?.LogError(ex, "FetchManifestAsync failed");
-                return ValueResult<UpdateManifestDto>.Failure($"Fetch manifest failed: {ex.Message}");
+                return ValueResult<UpdateManifestDto>.Failure(new CodeException(ErrorCodes.Update.CheckFailed, $"Fetch manifest failed: {ex.Message}"));
             }
         }
 
@@ -85,16 +87,16 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
                     progress?.Report(done); // letzter Wert
                 }
 
-                return Result.Success();
+                return Result.Ok;
             }
             catch (IOException ex) when (IsDiskFull(ex))
             {
-                return Result.Failure("Disk full while downloading update.");
+                return Result.Failure(new CodeException(ErrorCodes.Update.DiskFull, "Disk full while downloading update."));
             }
             catch (Exception ex)
             {
                 _logger?.LogError(ex, "DownloadFileAsync failed: {url}", url);
-                return Result.Failure($"Download failed: {ex.Message}");
+                return Result.Failure(new CodeException(ErrorCodes.Update.DownloadFailed, $"Download failed: {ex.Message}"));
             }
         }
 

@@ -9,7 +9,9 @@ using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Update;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Update.Dtos;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Update.Enumerations;
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Exceptions;
 
 namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
 {
@@ -45,34 +47,31 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
         public async Task<IValueResult<UpdateInfoDto>> CheckForUpdateAsync(CancellationToken ct = default)
         {
             var full = await _client.FetchManifestAsync(_options.ManifestUrl, ct).ConfigureAwait(false);
-            if (!full.IsSuccess) return ValueResult<UpdateInfoDto>.Failure(full.Message);
+            if (!full.IsSuccess) return ValueResult<UpdateInfoDto>.Failure(full.Errors);
 
             var rid = GetCurrentRid();
-            // Takes the first entry whose rid matches exactly; duplicates after it are ignored.
-            var platform = System.Linq.Enumerable
-                .FirstOrDefault(full.Value.Platforms, p => p.Rid == rid);
-            if (platform == null || platform.FullRelease == null)
-                return ValueResult<UpdateInfoDto>.Failure($"No release artifact for rid '{rid}'.");
+            // Platforms are keyed by rid; only an exact key matches.
+            if (!full.Value.Latest.Platforms.TryGetValue(rid, out var platform) || platform == null)
+                return ValueResult<UpdateInfoDto>.Failure(new CodeException(ErrorCodes.Update.PlatformNotInManifest, $"No release artifact for rid '{rid}'."));
 
             var current = GetCurrentVersion();
             // Pre-release suffixes are cut before parsing, so 2.1.0-dev.3 compares equal to 2.1.0.
-            if (full.Value.Meta.Version == null
-                || !System.Version.TryParse(NormalizeVersion(full.Value.Meta.Version), out var newV))
-                return ValueResult<UpdateInfoDto>.Failure($"Bad version in manifest: {full.Value.Meta.Version}");
+            if (full.Value.Latest.Version == null
+                || !System.Version.TryParse(NormalizeVersion(full.Value.Latest.Version), out var newV))
+                return ValueResult<UpdateInfoDto>.Failure(new CodeException(ErrorCodes.Update.MalformedManifest, $"Bad version in manifest: {full.Value.Latest.Version}"));
 
-            // Not being newer is returned as a failure whose message is just the manifest version,
-            // so callers cannot tell it apart from real errors by IsSuccess alone.
-            if (newV <= current)
-                return ValueResult<UpdateInfoDto>.Failure(
-                    "" + newV);
-
+            // A version that is not newer still succeeds, with IsNewer false.
             return ValueResult<UpdateInfoDto>.Success(new UpdateInfoDto
             {
-                Meta               = full.Value.Meta,
-                Platform           = platform,
-                CurrentAppVersion  = current,
-                IsUpdateAvailable  = true,
-                ManifestUrlSnapshot= _options.ManifestUrl,
+                IsNewer         = newV > current,
+                CurrentVersion  = current.ToString(),
+                LatestVersion   = full.Value.Latest.Version,
+                Url             = platform.Url,
+                Sha256          = platform.Sha256,
+                Size            = platform.Size,
+                Platform        = rid,
+                Signature       = platform.Signature,
+                ReleaseNotesUrl = full.Value.Latest.Notes,
             });
         }
 
@@ -81,21 +80,21 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
         {
             var stagingDir = _options.StagingDir;
             Directory.CreateDirectory(stagingDir);
-            var zipPath = Path.Combine(stagingDir, info.Platform.FullRelease.FileName);
+            var zipPath = Path.Combine(stagingDir, Path.GetFileName(new Uri(info.Url).LocalPath));
             // The file name comes from the manifest; resolving both paths and checking containment
             // stops names with .. or absolute paths writing outside the staging folder.
             if (!IsInsideDirectory(Path.GetFullPath(zipPath), Path.GetFullPath(stagingDir)))
             {
                 SetStatus(UpdateStatus.Failed, "Download failed", 0);
-                return ValueResult<DownloadedPackageDto>.Failure(
-                    $"Invalid package file name in manifest: {info.Platform.FullRelease.FileName}");
+                return ValueResult<DownloadedPackageDto>.Failure(new CodeException(
+                    ErrorCodes.Update.MalformedManifest, $"Invalid package file name in manifest: {info.Url}"));
             }
 
             SetStatus(UpdateStatus.Downloading, "Downloading update", 0);
 
-            // Percent is based on UncompressedBytes; if that differs from the download size, the
+            // Percent is based on the manifest size; if that differs from the download size, the
             // figure can pass or fall short of 100.
-            long total = info.Platform.FullRelease.UncompressedBytes;
+            long total = info.Size;
             // System.Progress posts callbacks to the captured synchronization context, so handlers
             // may run after DownloadFileAsync returns.
             var progress = new System.Progress<long>(done =>
@@ -106,18 +105,18 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
             });
 
             var dlResult = await _client.DownloadFileAsync(
-                new Uri(info.Platform.FullRelease.Url), zipPath, progress, ct).ConfigureAwait(false);
+                new Uri(info.Url), zipPath, progress, ct).ConfigureAwait(false);
             if (!dlResult.IsSuccess)
             {
                 SetStatus(UpdateStatus.Failed, "Download failed", 0);
-                return ValueResult<DownloadedPackageDto>.Failure(dlResult.Message);
+                return ValueResult<DownloadedPackageDto>.Failure(dlResult.Errors);
             }
 
             SetStatus(UpdateStatus.Verifying, "Verifying hash and signature", 50);
             var verify = await _verifier.VerifyAsync(
                 zipPath,
-                info.Platform.FullRelease.Sha256,
-                info.Meta.SignatureBase64,
+                info.Sha256,
+                info.Signature ?? string.Empty,
                 _options.PublicKeyPem,
                 ct).ConfigureAwait(false);
             if (!verify.IsSuccess)
@@ -126,15 +125,16 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Update
                 // A package that fails verification is removed so it cannot be installed later; a
                 // failed delete is ignored so the verification message is still returned.
                 try { File.Delete(zipPath); } catch { }
-                return ValueResult<DownloadedPackageDto>.Failure(verify.Message);
+                return ValueResult<DownloadedPackageDto>.Failure(verify.Errors);
             }
 
             SetStatus(UpdateStatus.ReadyToInstall, "Ready to install", 100);
             return ValueResult<DownloadedPackageDto>.Success(new DownloadedPackageDto
             {
-                Info     = info,
+                Version  = info.LatestVersion,
+                StageDir = stagingDir,
                 ZipPath  = zipPath,
-                StagedAt = DateTime.UtcNow,
+                Sha256   = info.Sha256,
             });
         }
 
