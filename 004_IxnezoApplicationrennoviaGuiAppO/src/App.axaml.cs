@@ -88,7 +88,7 @@ public class App : Avalonia.Application
 
             // A false result becomes an exception so it takes the same error-and-exit path as any
             // other failure.
-            if (!ServiceCollectionExtensions.InitializeDatabase(Services))
+            if (!Services.InitializeDatabase())
                 throw new InvalidOperationException("Database initialisation failed.");
 
             splash.UpdateStatus(Strings.Splash_CreatingMainWindow, 90);

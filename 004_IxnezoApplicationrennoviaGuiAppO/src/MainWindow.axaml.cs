@@ -55,6 +55,10 @@ namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool
             var host = this.FindControl<ContentControl>("ScreenHost");
             if (host == null) return;
 
+            // The kiosk screen stops watching and frees its bitmaps when it is left.
+            if ((host.Content as KioskView)?.DataContext is KioskViewModel kiosk)
+                kiosk.OnExit();
+
             // A new view is built on every screen change; any value not listed falls back to the
             // home screen.
             host.Content = _vm.CurrentScreen switch
@@ -62,6 +66,7 @@ namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool
                 MainWindowViewModel.Screen.Pull           => CreatePullView(),
                 MainWindowViewModel.Screen.Wizard         => CreateWizardView(),
                 MainWindowViewModel.Screen.InPrintQueue   => CreateInPrintQueueView(),
+                MainWindowViewModel.Screen.Kiosk          => CreateKioskView(),
                 _                                         => new HomeView { DataContext = new HomeViewModel(_vm) }
             };
 
@@ -78,6 +83,14 @@ namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool
             // Not awaited, so the view is shown at once while the queue loads.
             vm.OnEnterAsync();
             return new InPrintQueueView { DataContext = vm };
+        }
+
+        private KioskView CreateKioskView()
+        {
+            var vm = App.GetRequiredService<KioskViewModel>();
+            // Not awaited, like the queue: the view shows at once while the gallery fills.
+            vm.OnEnterAsync();
+            return new KioskView { DataContext = vm };
         }
 
         // ── Sync-Detailfenster ────────────────────────────────────────

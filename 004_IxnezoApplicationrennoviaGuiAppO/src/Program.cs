@@ -37,7 +37,7 @@ internal class Program
             // Reads the settings JSON directly because settings services are not built yet; a
             // missing file, key or blank value keeps the system culture.
             using var doc = JsonDocument.Parse(File.ReadAllText(settingsPath));
-            if (!doc.RootElement.TryGetProperty("uICulture", out var cultureElement))
+            if (!doc.RootElement.TryGetProperty("uiCulture", out var cultureElement))
                 return;
 
             var cultureName = cultureElement.GetString();

@@ -9,5 +9,7 @@ namespace Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations
         InPrint = 1,
         DonePrint = 2,
         SkipPrint = 3,
+        Error = 4,
+        NotQueued = 5,
     }
 }

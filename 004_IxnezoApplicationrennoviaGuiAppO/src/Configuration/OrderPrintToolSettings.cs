@@ -26,6 +26,8 @@ public class OrderPrintToolSettings
     public string UICulture { get; set; } = string.Empty;
     /// <summary>Wizard layout settings.</summary>
     public WizardLayoutSettings WizardLayout { get; set; } = new();
+    /// <summary>Photo kiosk settings.</summary>
+    public KioskSettings Kiosk { get; set; } = new();
 }
 
 /// <summary>

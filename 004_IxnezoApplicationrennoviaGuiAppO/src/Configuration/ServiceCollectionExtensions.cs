@@ -2,9 +2,11 @@ using AutoMapper;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services;
+using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Kiosk;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Update;
 using Ixnezo.Application.rennovia.Common.Business.Services;
+using Ixnezo.Application.rennovia.Common.Business.Services.Kiosk;
 using Ixnezo.Application.rennovia.Common.Business.Services.OrderPrint;
 using Ixnezo.Application.rennovia.Common.Business.Services.Update;
 using Ixnezo.Application.rennovia.Common.Data.Context;
@@ -205,6 +207,10 @@ public static class ServiceCollectionExtensions
         services.AddScoped<IShopSyncCursorRepository, ShopSyncCursorRepository>();
         services.AddScoped<IPrintStatusWriteQueueRepository, PrintStatusWriteQueueRepository>();
 
+        // Kiosk repositories
+        services.AddScoped<IKioskShipmentRepository, KioskShipmentRepository>();
+        services.AddScoped<IKioskShipmentPhotoRepository, KioskShipmentPhotoRepository>();
+
         return services;
     }
 
@@ -271,6 +277,13 @@ public static class ServiceCollectionExtensions
 
         // Background print status drain timer
         services.AddSingleton<PrintStatusDrainTimer>();
+
+        // Photo kiosk: options, in-flight registry, shipment service, drain timer, clipboard
+        services.AddSingleton<IKioskOptions>(sp => sp.GetRequiredService<OrderPrintToolOption>());
+        services.AddSingleton<IKioskInFlightRegistry, KioskInFlightRegistry>();
+        services.AddScoped<IKioskShipmentService, KioskShipmentService>();
+        services.AddSingleton<KioskDrainTimer>();
+        services.AddSingleton<IClipboardService, WindowClipboardService>();
 
         return services;
     }

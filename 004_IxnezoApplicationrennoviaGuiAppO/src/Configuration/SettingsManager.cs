@@ -63,6 +63,7 @@ public static class SettingsManager
                     settings.Logging ??= new LoggingSettings();
                     settings.Print ??= new PrintSettings();
                     settings.WizardLayout ??= new WizardLayoutSettings();
+                    settings.Kiosk ??= new KioskSettings();
                     // This runs after the ??= step above, so Print is never null at this point.
                     NormalisePrintSettings(settings.Print);
                     return settings;

@@ -35,6 +35,7 @@ public class UpdateOptionsAdapter : IUpdateOptions
     public bool AutoInstall => Settings.AutoInstall;
     public string PublicKeyPem => Settings.PublicKeyPem ?? string.Empty;
     public int HttpTimeoutSeconds => Math.Max(5, Settings.HttpTimeoutSeconds);
+    public string StagingDir => Path.Combine(SettingsManager.SettingsDirectory, "Updates");
     /// <summary>
     /// Returns the settings' own list when it is not null.
     /// </summary>

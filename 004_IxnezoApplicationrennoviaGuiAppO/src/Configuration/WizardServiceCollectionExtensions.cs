@@ -12,9 +12,9 @@ namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration
     {
         public static IServiceCollection AddOrderPrintToolWizard(this IServiceCollection services)
         {
-            // A single factory instance serves the whole application, which works because every
-            // Create call builds a fresh wizard.
-            services.AddSingleton<IBatchWizardFactory, BatchWizardFactory>();
+            // Scoped, so the factory resolves the wizard's scoped services (staging, status sync)
+            // from the scope the shell opens for each wizard run, not from the root provider.
+            services.AddScoped<IBatchWizardFactory, BatchWizardFactory>();
             return services;
         }
     }

@@ -7,11 +7,12 @@ public enum LabelGroupMode
     AllInOne,
     ByProductCategoryParent,
     ByProductCategory,
+    Flat,
 }
 
 public interface ILabelExportService
 {
-    Task<IValueResult<LabelExportReportDto>> ExportAsync(IReadOnlyList<LabelRowDto> rows, string destinationPath, CancellationToken ct = default);
+    Task<IValueResult<LabelExportReportDto>> ExportAsync(IReadOnlyList<LabelRowDto> rows, string? destinationPath = null, CancellationToken ct = default);
     /// <summary>
     /// Splits rows into one export per group according to mode and reports the results as a batch.
     /// </summary>

@@ -1,7 +1,9 @@
 using System.Data;
 using System.Globalization;
 using System.IO;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration;
 
@@ -49,13 +51,16 @@ public class LabelExportService : ILabelExportService
 
         // Sync fast paths still go through the async shell so the GUI's caller-side awaits do not
         // need to handle both code paths differently.
-        if (rows is null || rows.Count == 0) return Result.Success(batch);
+        if (rows is null || rows.Count == 0) return ValueResult<LabelExportBatchReportDto>.Success(batch);
 
         // Whitespace-only templates count as absent, so each group falls back to a default
         // destination.
         string? resolvedTemplate = string.IsNullOrWhiteSpace(destinationTemplate) ? null : destinationTemplate;
 
-        IEnumerable<LabelGroup> groups = LabelGroupSplitter.Split(rows, mode, resolvedTemplate);
+        // The category modes resolve parents through the product tree, so the resolver comes from a
+        // scope that lives for the export.
+        using var scope = _scopeFactory?.CreateScope();
+        IEnumerable<LabelGroup> groups = LabelGroupSplitter.Split(rows, mode, resolvedTemplate, scope?.ServiceProvider.GetService<LabelGroupResolver>());
 
         // Even in a sequential dispatch there's no global lock on the file we
         // write to, so two exports going on at the same time will target the
@@ -75,7 +80,23 @@ public class LabelExportService : ILabelExportService
             ct.ThrowIfCancellationRequested();
         }
 
-        return Result.Success(batch);
+        return ValueResult<LabelExportBatchReportDto>.Success(batch);
+    }
+
+    /// <summary>
+    /// Writes all <paramref name="rows"/> into one workbook at <paramref name="destinationPath"/>
+    /// (blank: the timestamped default). A workbook that could not be written is a failed result.
+    /// </summary>
+    public async Task<IValueResult<LabelExportReportDto>> ExportAsync(
+        IReadOnlyList<LabelRowDto> rows,
+        string? destinationPath = null,
+        CancellationToken ct = default)
+    {
+        LabelExportReportDto report = await WriteOneWorkbookAsync(rows, null, ResolveDestination(destinationPath), ct);
+        return new ValueResult<LabelExportReportDto>(
+            report,
+            report.Errors.Count == 0,
+            report.Errors.Select(e => new Error(e, ErrorCodes.General.UnknownError, ErrorLevelEnum.Error)));
     }
 
     private Task<LabelExportReportDto> WriteOneWorkbookAsync(
@@ -99,7 +120,10 @@ public class LabelExportService : ILabelExportService
             try
             {
                 DataTable dt = BuildDataTable(collapsed);
-                var generator = new ExcelLabelGenerator(resolvedCellTemplate, _generatorLogger);
+                // Without a group template the configured label template is used, {cr} being its line break.
+                var generator = new ExcelLabelGenerator(
+                    resolvedCellTemplate ?? (_option.Settings.Print.LabelTemplate ?? string.Empty).Replace("{cr}", "\n"),
+                    _generatorLogger);
                 report.PageCount = generator.GenerateLabels(
                     dt,
                     destPath,
@@ -125,23 +149,23 @@ public class LabelExportService : ILabelExportService
     }
 
     /// <summary>
-    /// Falls back when no destination was given: a timestamped filename
-    /// in the configured output root, or a temp directory if the root is
-    /// also unset.
+    /// Places a relative destination under the configured output root (an absolute one is kept),
+    /// and falls back when no destination was given: a timestamped filename in the output root.
+    /// A temp directory stands in for the root when it is unset.
     /// </summary>
     private string ResolveDestination(string? destinationPath)
     {
-        if (!string.IsNullOrWhiteSpace(destinationPath)) return destinationPath;
-
-        // Local time, second resolution, matching the template's timestamp format.
-        string stamp = DateTime.Now.ToString(format: "yyyy-MM-dd_HHmmss", provider: CultureInfo.InvariantCulture);
-        string fileName = $"labels_{stamp}.xlsx";
         string root = _option.OutputRootPath;
         if (string.IsNullOrWhiteSpace(root))
         {
             // This keeps a default export writable when no output root is configured.
             root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "OrderPrintTool", "labels");
         }
+        if (!string.IsNullOrWhiteSpace(destinationPath)) return System.IO.Path.Combine(root, destinationPath);
+
+        // Local time, second resolution, matching the template's timestamp format.
+        string stamp = DateTime.Now.ToString(format: "yyyy-MM-dd_HHmmss", provider: CultureInfo.InvariantCulture);
+        string fileName = $"labels_{stamp}.xlsx";
         return System.IO.Path.Combine(root, fileName);
     }
 

@@ -24,12 +24,12 @@ using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Resources;
 namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels;
 
 /// <summary>
-/// In-Print Queue. Lists staged items (latest WriteQueue row at status = InQueue), filtered by
+/// In-Print Queue. Lists staged items (latest WriteQueue row at status = InPrint), filtered by
 /// SearchText.
 ///
-/// Two action buttons in the footer mark the selected items Complete or Canceled.
+/// Two action buttons in the footer mark the selected items DonePrint or SkipPrint.
 /// Both go through IPrintStatusSyncService.Enqueue + DrainAsync. After drain, the list is
-/// reloaded, so marked rows drop out of the InQueue view.
+/// reloaded, so marked rows drop out of the InPrint view.
 ///
 /// A "Sync" button retries any pending Server-write rows via the same DrainAsync entry point.
 /// </summary>
@@ -150,8 +150,8 @@ public class InPrintQueueViewModel : BaseViewModel
         SelectAllCommand  = new RelayCommand(() => SetAll(true));
         DeselectAllCommand= new RelayCommand(() => SetAll(false));
         // The second argument is a source label passed along with each enqueued change.
-        MarkDoneCommand   = new AsyncRelayCommand(() => MarkAsync(PrintStatusEnum.Complete, "MarkDone"),   () => !IsBusy);
-        MarkSkipCommand   = new AsyncRelayCommand(() => MarkAsync(PrintStatusEnum.Canceled, "MarkSkip"),   () => !IsBusy);
+        MarkDoneCommand   = new AsyncRelayCommand(() => MarkAsync(PrintStatusEnum.DonePrint, "MarkDone"),   () => !IsBusy);
+        MarkSkipCommand   = new AsyncRelayCommand(() => MarkAsync(PrintStatusEnum.SkipPrint, "MarkSkip"),   () => !IsBusy);
         SyncCommand       = new AsyncRelayCommand(SyncAsync,                                                () => !IsBusy);
         BackCommand       = new AsyncRelayCommand(() => _shell.ShowHomeAsync());
     }
@@ -163,7 +163,7 @@ public class InPrintQueueViewModel : BaseViewModel
 
     // ---------------------------------------
     // List loading
-    // The list is built from WriteQueue (latest row per OrderItem at Status=InQueue) joined
+    // The list is built from WriteQueue (latest row per OrderItem at Status=InPrint) joined
     // with OrderItem + Order + ProductCategory for display.
     // ---------------------------------------
 
@@ -195,8 +195,8 @@ public class InPrintQueueViewModel : BaseViewModel
         var orderItemRepo= scope.ServiceProvider.GetRequiredService<IOrderItemRepository>();
         var catRepo      = scope.ServiceProvider.GetRequiredService<IProductCategoryRepository>();
 
-        // Returns only the items whose latest queue row has status InQueue.
-        var latest = queueRepo.GetLatestByItemForStatus(PrintStatusEnum.InQueue);
+        // Returns only the items whose latest queue row has status InPrint.
+        var latest = queueRepo.GetLatestByItemForStatus(PrintStatusEnum.InPrint);
         foreach (var row in latest)
         {
             var orderItem = orderItemRepo.Get(row.OrderItemId);
@@ -286,7 +286,7 @@ public class InPrintQueueViewModel : BaseViewModel
     // For each selected row:
     //   1. Enqueue the status change through IPrintStatusSyncService.
     // Then drain the queue. After drain, refresh the list (drained rows disappear
-    // because their latest status is no longer InQueue).
+    // because their latest status is no longer InPrint).
     // ---------------------------------------
 
     private async Task MarkAsync(PrintStatusEnum target, string source)

@@ -93,8 +93,8 @@ public class KioskViewModel : BaseViewModel, IDisposable
 
         // The thumbnail cache is built with many entries at a small width, while the preview cache
         // keeps only three large images, as a single PreviewImage is shown at a time.
-        _thumbnails = new KioskImageCache(maxEntries: 200, maxWidth: 240);
-        _previews = new KioskImageCache(maxEntries: 3, maxWidth: PreviewWidth);
+        _thumbnails = new KioskImageCache(maxEntries: 200, thumbnailWidth: 240);
+        _previews = new KioskImageCache(maxEntries: 3, thumbnailWidth: PreviewWidth);
 
         // Refreshing is synchronous and is wrapped in a completed task to fit AsyncRelayCommand.
         RefreshCommand = new AsyncRelayCommand(() =>

@@ -729,7 +729,7 @@ public class SettingsViewModel : BaseViewModel
             "Products",
             "ProductCategories",
             "GlobalProperties",
-            "Media",
+            "Medias",
             "MediaCategories",
             "ShopSyncCursors",
             "SyncSessions",

@@ -4,7 +4,7 @@ using Avalonia.Markup.Xaml;
 
 namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Views;
 
-public class Step3FindReplacePreviewWindow : Window
+public partial class Step3FindReplacePreviewWindow : Window
 {
     public Action? ApplyCallback { get; set; }
 

@@ -23,12 +23,12 @@ namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels.Wizard;
 /// <summary>
 /// "Step 1 — Select orders" wizard page.
 ///
-/// Loads WP-sourced orders (Status = Synced) that fall inside the selected
+/// Loads WP-sourced orders (Status = Processing) that fall inside the selected
 /// date window (by default the last seven days up to today). Categories
 /// are loaded with their tree depth so the list reads as a hierarchy via
 /// indent. Optional category filter runs the reverse walk (rows carrying any
-/// item in the selected category or any descendant); attribute filtering
-/// is not applied to the order list.
+/// item in the selected category or any descendant); picked attribute/term
+/// pairs keep only orders with an item whose variant carries every picked term.
 /// </summary>
 public class Step1SelectOrdersViewModel : BaseViewModel, IWizardStep
 {
@@ -277,12 +277,14 @@ public class Step1SelectOrdersViewModel : BaseViewModel, IWizardStep
         var start = sinceLocal.Date;
         var end = untilLocal.Date.AddDays(1).AddTicks(-1);
 
-        // Status.Synced = landed from WP (raw, not yet a working copy).
-        var q = orderRepo.GetByStatus(OrderStatus.Synced, false)
+        // Status.Processing = landed from WP (the pull asks for processing orders).
+        var q = orderRepo.GetByStatus(OrderStatus.Processing, false)
             .Where(o => (o.LastSynced ?? o.Created) >= start
                      && (o.LastSynced ?? o.Created) <= end);
 
         var pickedCategoryIds = ExpandSelectedToDescendants(treeRepo);
+        // Pairs without a picked term do not filter.
+        var pickedSlugs = Attributes.Select(a => a.Slug).Where(s => s.Length > 0).ToList();
 
         // Snapshot the IsSelected set before rebuilding rows; otherwise the
         // wildcard category filter (or any Reload trigger) loses ticked rows.
@@ -301,6 +303,11 @@ public class Step1SelectOrdersViewModel : BaseViewModel, IWizardStep
             // kept, including orders whose items carry no category.
             if (pickedCategoryIds.Count > 0 &&
                 !items.Any(i => i.ProductCategoryId is long cid && pickedCategoryIds.Contains(cid)))
+                continue;
+
+            // Intersection: one item's variant code or format must carry all picked term slugs.
+            if (pickedSlugs.Count > 0 &&
+                !items.Any(i => pickedSlugs.All(s => $"{i.Code} {i.Format}".Contains(s, StringComparison.OrdinalIgnoreCase))))
                 continue;
 
             Orders.Add(new OrderRowViewModel

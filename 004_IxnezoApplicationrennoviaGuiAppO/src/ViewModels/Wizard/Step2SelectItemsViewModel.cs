@@ -78,10 +78,10 @@ public class Step2SelectItemsViewModel : BaseViewModel, IWizardStep
     {
         get
         {
-            int pending = _all.Count(r => r.PrintStatus == PrintStatusEnum.Pending);
+            int pending = _all.Count(r => r.PrintStatus == PrintStatusEnum.PendingPrint);
             int error = _all.Count(r => r.PrintStatus == PrintStatusEnum.Error);
             int notQueued = _all.Count(r => r.PrintStatus == PrintStatusEnum.NotQueued);
-            int skipped = _all.Count(r => r.PrintStatus == PrintStatusEnum.Skipped);
+            int skipped = _all.Count(r => r.PrintStatus == PrintStatusEnum.SkipPrint);
             return string.Format(
                 Resources.Strings.Wizard_Step2_StatusSummary_Format,
                 pending, error, notQueued, skipped);
