@@ -5,6 +5,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
+using Avalonia.Interactivity;
 using Avalonia.Logging;
 using Avalonia.Threading;
 using Avalonia.LogicalTree;
@@ -85,27 +86,18 @@ public sealed class BindingErrorSink : ILogSink
 public sealed class ShellTests
 {
     [AvaloniaFact]
-    public async Task Startup_shows_home_with_four_tiles()
-    {
-        var main = await MainWindowAsync();
-
-        var home = Assert.IsType<HomeView>(Host(main).Content);
-        Assert.Equal(4, Tiles(home).Count);
-        Assert.True(File.Exists(Path.Combine(HeadlessApp.ConfigDir, "RennoViaOrderPrintTool", "Data", "orderprinttool.db")));
-        Assert.Empty(HeadlessApp.Errors.Messages);
-    }
-
-    [AvaloniaFact]
-    public async Task Each_home_tile_opens_its_screen()
+    public async Task Startup_shows_home_and_each_tile_opens_its_screen()
     {
         var main = await MainWindowAsync();
         var shell = (MainWindowViewModel)main.DataContext!;
+        Assert.True(File.Exists(Path.Combine(HeadlessApp.ConfigDir, "RennoViaOrderPrintTool", "Data", "orderprinttool.db")));
         var expected = new[] { typeof(PullView), typeof(BatchWizardView), typeof(InPrintQueueView), typeof(KioskView) };
 
         for (var i = 0; i < expected.Length; i++)
         {
-            var home = Assert.IsType<HomeView>(Host(main).Content);
-            Tiles(home)[i].Command!.Execute(null);
+            var tiles = Tiles(Assert.IsType<HomeView>(Host(main).Content));
+            Assert.Equal(4, tiles.Count);
+            tiles[i].Command!.Execute(null);
             await Settle();
             Assert.IsType(expected[i], Host(main).Content);
 
@@ -113,6 +105,26 @@ public sealed class ShellTests
             await Settle();
         }
 
+        Assert.Empty(HeadlessApp.Errors.Messages);
+    }
+
+    [AvaloniaFact]
+    public async Task Chrome_buttons_open_settings_sync_queue_and_update_windows()
+    {
+        var main = await MainWindowAsync();
+        var chrome = main.GetLogicalDescendants().OfType<Button>().Where(b => b.Classes.Contains("toolbar")).ToList();
+
+        chrome.Single(b => b.Name == "SyncBadgeButton").RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        chrome.Single(b => Equals(b.Content, "⚙")).RaiseEvent(new RoutedEventArgs(Button.ClickEvent));
+        _ = UpdateDialog.ShowDialog(main);
+        await Settle();
+
+        var windows = main.OwnedWindows.ToList();
+        Assert.Single(windows.OfType<SyncQueueWindow>());
+        Assert.Single(windows.OfType<SettingsDialog>());
+        Assert.Single(windows.OfType<UpdateDialog>());
+        windows.ForEach(w => w.Close());
+        await Settle();
         Assert.Empty(HeadlessApp.Errors.Messages);
     }
 
