@@ -63,11 +63,11 @@ public class PrintStatusWriteQueueRepository : IPrintStatusWriteQueueRepository
 			.ToDictionary(x => x.Key, x => x.Count);
 	}
 
-	// Returns the most recent row per OrderItemId among rows that are not done,
+	// Returns the most recent row per OrderItemId among rows that are not cancelled,
 	// keeping only those whose TargetStatus equals the given status.
 	public IReadOnlyList<IPrintStatusWriteQueueRow> GetLatestByItemForStatus(PrintStatusEnum target) =>
 		_dbSet
-			.Where(r => r.State != PrintStatusWriteQueueState.Succeeded)
+			.Where(r => r.State != PrintStatusWriteQueueState.Cancelled)
 			.OrderByDescending(r => r.Enqueued)
 			.AsEnumerable() // SQLite-safe materialization before grouping
 			.GroupBy(r => r.OrderItemId)
