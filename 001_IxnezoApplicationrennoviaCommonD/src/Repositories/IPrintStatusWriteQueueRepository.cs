@@ -36,11 +36,10 @@ public interface IPrintStatusWriteQueueRepository
     IDictionary<PrintStatusWriteQueueState, int> CountByState();
 
     /// <summary>
-    /// Latest enqueued row per OrderItem matching the given target state
-    /// in either Pending or InFlight. Used by
-    /// OrderItemService.ApplyPendingPrintStatus to overlay the queue
-    /// onto a fresh DB read when the operator hits Save in the
-    /// background-drag flow before the next drain tick.
+    /// Latest enqueued row per OrderItem, cancelled rows aside, when its
+    /// target matches the given state, whether or not it has been sent.
+    /// Used by the in-print queue to list the items whose latest status
+    /// row is in print.
     /// </summary>
     IReadOnlyList<IPrintStatusWriteQueueRow> GetLatestByItemForStatus(
         PrintStatusEnum target);

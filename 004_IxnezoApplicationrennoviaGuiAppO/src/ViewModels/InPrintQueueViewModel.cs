@@ -254,6 +254,7 @@ public class InPrintQueueViewModel : BaseViewModel
         // instance.
         Rows.Clear();
         foreach (var r in query) Rows.Add(r);
+        OnPropertyChanged(nameof(SelectionSummary));
         // The count is taken over _all, so ticked rows hidden by the filter are still counted.
         RecomputeSelection();
     }

@@ -717,6 +717,8 @@ public class SettingsViewModel : BaseViewModel
         // references.
         string[] tables =
         {
+            "KioskShipmentPhotos",
+            "KioskShipments",
             "PrintStatusWriteQueueRows",
             "OrderItems",
             "Orders",

@@ -1,0 +1,206 @@
+using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint;
+using Ixnezo.Application.rennovia.Common.Data.Context;
+using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;
+using Ixnezo.Application.rennovia.Common.Integration.Itfc.Clients;
+using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration;
+using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Resources;
+using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Services;
+using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels;
+using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
+using OrderPrintTool.Tests.Support;
+using Xunit;
+
+namespace OrderPrintTool.Tests.Jobs;
+
+/// <summary>
+/// The pull screen, the in-print queue, the sync-queue window and the drain timer as App builds them
+/// (services from AddOrderPrintToolServices, view models resolved from one long-lived scope) over a temp
+/// database and the shop stand-in.
+/// </summary>
+public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposable
+{
+    private readonly ShopStandInFixture _shop;
+    private readonly string _dir = Directory.CreateTempSubdirectory("opt-jobs-").FullName;
+    private readonly List<ServiceProvider> _providers = new();
+
+    public ScreenJobTests(ShopStandInFixture shop) => _shop = shop;
+
+    public void Dispose()
+    {
+        _providers.ForEach(p => p.Dispose());
+        SqliteConnection.ClearAllPools();
+        Directory.Delete(_dir, true);
+    }
+
+    /// <summary>The program's services as App registers them; returns App's long-lived scope.</summary>
+    private IServiceProvider App(string? apiKey = null, Action<OrderPrintToolOption>? configure = null)
+    {
+        var option = new OrderPrintToolOption { DatabaseFilePath = Path.Combine(_dir, "orderprinttool.db") };
+        option.Settings.ShopSync.BaseUrl = _shop.BaseUrl;
+        option.Settings.ShopSync.ApiKey = apiKey ?? _shop.ApiKey;
+        configure?.Invoke(option);
+        var services = new ServiceCollection();
+        services.AddOrderPrintToolServices(option);
+        services.AddSingleton<MainWindowViewModel>();
+        services.AddTransient<PullViewModel>();
+        services.AddTransient<InPrintQueueViewModel>();
+        services.AddTransient<SyncQueuePanelViewModel>();
+        var provider = services.BuildServiceProvider();
+        _providers.Add(provider);
+        Assert.True(provider.InitializeDatabase());
+        return provider.CreateScope().ServiceProvider;
+    }
+
+    private static async Task Until(Func<bool> done)
+    {
+        for (var i = 0; i < 600 && !done(); i++)
+            await Task.Delay(50);
+        Assert.True(done());
+    }
+
+    private static async Task Pull(IServiceProvider app)
+    {
+        var pull = app.GetRequiredService<PullViewModel>();
+        pull.PullNowCommand.Execute(null);
+        await Until(() => !pull.IsRunning);
+        Assert.False(pull.HasLastError, pull.LastError);
+    }
+
+    private static long LocalItemId(IServiceProvider app, long itemWpId)
+    {
+        using var scope = app.CreateScope();
+        return scope.ServiceProvider.GetRequiredService<RennoViaDbContext>().OrderItems.Single(i => i.ExtRef == "order_item|" + itemWpId).Id;
+    }
+
+    private static async Task<string> ShopPrintStatus(IServiceProvider app, long orderWpId, long itemWpId) =>
+        (await app.GetRequiredService<IShopSyncClient>().OrderItems.GetAsync(orderWpId, null)).Values.Single(i => i.WpId == itemWpId).PrintStatus;
+
+    [Fact]
+    public async Task PullScreenFillsDatabaseAndShowsReportAndDates()
+    {
+        var app = App();
+        var vm = app.GetRequiredService<PullViewModel>();
+        Assert.Equal(Strings.Pull_NeverSynced, vm.LastOrdersSynced);
+
+        vm.PullNowCommand.Execute(null);
+        await Until(() => !vm.IsRunning);
+
+        Assert.False(vm.HasLastError, vm.LastError);
+        Assert.NotEqual(Strings.Pull_NeverSynced, vm.LastOrdersSynced);
+        Assert.NotEqual(Strings.Pull_NeverSynced, vm.LastRunFinished);
+        using (var scope = app.CreateScope())
+            Assert.Equal(3, scope.ServiceProvider.GetRequiredService<RennoViaDbContext>().Orders.Count());
+
+        vm.ForceFullPull = true;
+        vm.PullNowCommand.Execute(null);
+        await Until(() => !vm.IsRunning);
+        Assert.Equal(string.Format(Strings.Pull_Report_Format, 6, 0, 3, 5), vm.LastReport);
+    }
+
+    [Fact]
+    public async Task PullWithWrongKeyShowsErrorLine()
+    {
+        var vm = App(apiKey: "wrong-key").GetRequiredService<PullViewModel>();
+
+        vm.PullNowCommand.Execute(null);
+        await Until(() => !vm.IsRunning);
+
+        Assert.True(vm.HasLastError);
+        Assert.StartsWith(string.Format(Strings.Pull_Error_Format, string.Empty), vm.LastError);
+        Assert.Equal(Strings.Pull_NeverSynced, vm.LastOrdersSynced);
+    }
+
+    [Fact]
+    public async Task InPrintQueueMarksItemsAndSyncsThemToShop()
+    {
+        var app = App();
+        await Pull(app);
+        // As staging queues them, and as the drain timer has already sent them to the shop.
+        var sync = app.GetRequiredService<IPrintStatusSyncService>();
+        sync.Enqueue(LocalItemId(app, 5101), 1001, 5101, PrintStatusEnum.InPrint, "Stage");
+        sync.Enqueue(LocalItemId(app, 5102), 1001, 5102, PrintStatusEnum.InPrint, "Stage");
+        Assert.Equal(2, (await sync.DrainAsync()).Value.Drained);
+
+        var vm = app.GetRequiredService<InPrintQueueViewModel>();
+        await vm.OnEnterAsync();
+        Assert.Equal(2, vm.Rows.Count);
+
+        vm.Rows.Single(r => r.ItemWpId == 5101).IsSelected = true;
+        vm.MarkDoneCommand.Execute(null);
+        await Until(() => !vm.IsBusy);
+        Assert.Equal(5102, Assert.Single(vm.Rows).ItemWpId);
+        Assert.Equal("done-print", await ShopPrintStatus(app, 1001, 5101));
+
+        // A write queued elsewhere (the shop was down) goes out with Sync to shop.
+        sync.Enqueue(LocalItemId(app, 5102), 1001, 5102, PrintStatusEnum.SkipPrint, "MarkSkip");
+        vm.SyncCommand.Execute(null);
+        await Until(() => !vm.IsBusy);
+        Assert.Equal(string.Format(Strings.InPrintQueue_SyncDone_Format, 1, 0, 0), vm.StatusMessage);
+        Assert.Empty(vm.Rows);
+        Assert.Equal("skip-print", await ShopPrintStatus(app, 1001, 5102));
+    }
+
+    [Fact]
+    public async Task SyncQueueWindowListsFiltersDrainsAndRetries()
+    {
+        var app = App();
+        await Pull(app);
+        var sync = app.GetRequiredService<IPrintStatusSyncService>();
+        sync.Enqueue(LocalItemId(app, 5201), 1002, 5201, PrintStatusEnum.DonePrint, "MarkDone");
+        // The shop has no item 9999 in order 1002, so it refuses this write.
+        sync.Enqueue(LocalItemId(app, 5202), 1002, 9999, PrintStatusEnum.SkipPrint, "MarkSkip");
+        var shell = app.GetRequiredService<MainWindowViewModel>();
+
+        var vm = app.GetRequiredService<SyncQueuePanelViewModel>();
+        await vm.OnOpenedAsync();
+        Assert.Equal((2, 0), (vm.PendingCount, vm.FailedCount));
+        vm.Filter = "*MarkSkip*";
+        Assert.Equal("MarkSkip", Assert.Single(vm.FilteredRows).Source);
+
+        vm.DrainCommand.Execute(null);
+        await Until(() => !vm.IsBusy);
+        Assert.Equal(string.Format(Strings.SyncPanel_Drain_Done_Format, 1, 0, 1), vm.StatusMessage);
+        Assert.Equal((0, 1), (vm.PendingCount, vm.FailedCount));
+        Assert.Equal(1, shell.SyncBadgeCount);
+        Assert.Equal("done-print", await ShopPrintStatus(app, 1002, 5201));
+
+        // Retry sends the refused write once more; the shop refuses it again.
+        vm.RetryCommand.Execute(Assert.Single(vm.FilteredRows));
+        await Until(() => !vm.IsBusy);
+        Assert.Equal(2, _shop.Log.Split('\n').Count(l => l.Contains("PUT ") && l.Contains("/orders/1002/items/9999 ")));
+        Assert.Equal(1, vm.FailedCount);
+        Assert.Equal(1, shell.SyncBadgeCount);
+    }
+
+    [Fact]
+    public async Task DrainTimerSendsQueuedStatusOnItsInterval()
+    {
+        OrderPrintToolOption option = null!;
+        var app = App(configure: o => (option = o).Settings.Print.StatusSyncIntervalMinutes = 1);
+        await Pull(app);
+        var id = app.GetRequiredService<IPrintStatusSyncService>()
+            .Enqueue(LocalItemId(app, 5301), 1003, 5301, PrintStatusEnum.InPrint, "Stage").Value.Value;
+
+        // As App starts it (a singleton built over the root provider and the option).
+        var timer = new PrintStatusDrainTimer(_providers.Single(), option);
+        timer.Start();
+        try
+        {
+            await Until(() => QueueState(app, id) == PrintStatusWriteQueueState.Succeeded);
+            Assert.Equal("in-print", await ShopPrintStatus(app, 1003, 5301));
+        }
+        finally
+        {
+            // Not awaited: when the headless App of the Gui tests runs in this process, the sweep's badge
+            // refresh waits for a UI thread that only runs during those tests.
+            _ = timer.DisposeAsync();
+        }
+    }
+
+    private static PrintStatusWriteQueueState QueueState(IServiceProvider app, long id)
+    {
+        using var scope = app.CreateScope();
+        return scope.ServiceProvider.GetRequiredService<RennoViaDbContext>().PrintStatusWriteQueueRows.Single(r => r.Id == id).State;
+    }
+}
