@@ -7,7 +7,6 @@ public enum LabelGroupMode
     AllInOne,
     ByProductCategoryParent,
     ByProductCategory,
-    Flat,
 }
 
 public interface ILabelExportService

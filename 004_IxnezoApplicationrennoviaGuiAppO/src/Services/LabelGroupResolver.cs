@@ -28,9 +28,9 @@ namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Services
             if (rows is null) throw new ArgumentNullException(nameof(rows));
             if (rows.Count == 0) return Array.Empty<LabelGroup>();
 
-            // Flat mode returns one group with empty category and parent names that holds every
+            // AllInOne returns one group with empty category and parent names that holds every
             // row in input order.
-            if (mode == LabelGroupMode.Flat)
+            if (mode == LabelGroupMode.AllInOne)
                 return new[] { new LabelGroup(string.Empty, string.Empty, rows) };
 
             if (mode == LabelGroupMode.ByProductCategory)

@@ -11,7 +11,7 @@ namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Services;
 public static class LabelGroupSplitter
 {
     /// <summary>
-    /// AllInOne and Flat give one group; the category modes group through
+    /// AllInOne gives one group; the category modes group through
     /// <paramref name="resolver"/> (one group when none is given). With a template every group gets
     /// its resolved relative path, with a -N suffix where two groups would share one file.
     /// </summary>
@@ -21,7 +21,7 @@ public static class LabelGroupSplitter
         string? template,
         LabelGroupResolver? resolver = null)
     {
-        IReadOnlyList<LabelGroup> groups = mode is LabelGroupMode.AllInOne or LabelGroupMode.Flat || resolver is null
+        IReadOnlyList<LabelGroup> groups = mode == LabelGroupMode.AllInOne || resolver is null
             ? new[] { new LabelGroup(string.Empty, string.Empty, rows) }
             : resolver.Group(rows, mode);
         if (template is null) return groups;

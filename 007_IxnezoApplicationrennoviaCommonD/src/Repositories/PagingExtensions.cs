@@ -6,11 +6,11 @@ namespace Ixnezo.Application.rennovia.Common.Data.Repositories
     public static class PagingExtensions
     {
         /// <summary>
-        /// Page is zero-based; a disabled paging or a page size of zero or less returns every row.
+        /// Page is zero-based; a disabled paging returns every row.
         /// </summary>
         public static IQueryable<T> ApplyPaging<T>(this IQueryable<T> query, IPaging paging)
         {
-            if (!paging.IsDisabled && paging.PageSize > 0)
+            if (!paging.IsDisabled)
             {
                 query = query.Skip(paging.Page * paging.PageSize).Take(paging.PageSize);
             }

@@ -3,11 +3,12 @@ using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint.Dtos;
 using Ixnezo.Application.rennovia.Common.Business.Services.OrderPrint;
 using Ixnezo.Application.rennovia.Common.Data.Context;
 using Ixnezo.Application.rennovia.Common.Data.Repositories;
+using OrderPrintTool.Tests.Support;
 using Xunit;
 
 namespace OrderPrintTool.Tests.Business;
 
-public sealed class BatchStagerTests : BusinessTestBase
+public sealed class BatchStagerTests : DatabaseTestBase
 {
     private string RawRoot => Path.Combine(Dir, "raws");
     private string OutRoot => Path.Combine(Dir, "out");

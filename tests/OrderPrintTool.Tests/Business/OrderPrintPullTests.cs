@@ -11,7 +11,7 @@ using Xunit;
 
 namespace OrderPrintTool.Tests.Business;
 
-public sealed class OrderPrintPullTests : BusinessTestBase, IClassFixture<ShopStandInFixture>
+public sealed class OrderPrintPullTests : DatabaseTestBase, IClassFixture<ShopStandInFixture>
 {
     private readonly ShopStandInFixture _shop;
 

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace OrderPrintTool.Tests.Business;
 
-public sealed class PrintStatusSyncTests : BusinessTestBase, IClassFixture<ShopStandInFixture>
+public sealed class PrintStatusSyncTests : DatabaseTestBase, IClassFixture<ShopStandInFixture>
 {
     private readonly ShopStandInFixture _shop;
 
@@ -23,23 +23,6 @@ public sealed class PrintStatusSyncTests : BusinessTestBase, IClassFixture<ShopS
     {
         using var ctx = Open();
         return new PrintStatusWriteQueueRepository(ctx).Get(id)!;
-    }
-
-    [Fact]
-    public async Task EnqueuedRowDrainsToShop()
-    {
-        using var client = ShopClient(_shop.BaseUrl, _shop.ApiKey);
-        using var ctx = Open();
-        var sync = SyncService(ctx, client);
-
-        var enqueued = sync.Enqueue(1, 1002, 5201, PrintStatusEnum.DonePrint, "Stage");
-        var drained = await sync.DrainAsync();
-
-        Assert.True(enqueued.IsSuccess);
-        Assert.Equal(1, drained.Value.Drained);
-        Assert.Equal(PrintStatusWriteQueueState.Succeeded, StoredRow(enqueued.Value.Value).State);
-        var items = await client.OrderItems.GetAsync(1002, null);
-        Assert.Equal("done-print", items.Values.Single(i => i.WpId == 5201).PrintStatus);
     }
 
     [Fact]

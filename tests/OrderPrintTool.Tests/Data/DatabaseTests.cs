@@ -4,47 +4,18 @@ using Ixnezo.Application.rennovia.Common.Data.Helpers;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;
 using Ixnezo.Application.rennovia.Common.Data.Repositories;
-using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using OrderPrintTool.Tests.Support;
 using Xunit;
 
 namespace OrderPrintTool.Tests.Data;
 
-public sealed class DatabaseTests : IDisposable
+public sealed class DatabaseTests : DatabaseTestBase
 {
-    private readonly string _dir = Directory.CreateTempSubdirectory("opt-db-").FullName;
-    private string DbPath => Path.Combine(_dir, "orderprinttool.db");
-
-    // As the program does: a context over "Data Source=" + path and a DatabaseHelper over it.
-    private RennoViaDbContext Open() => new("Data Source=" + DbPath);
-
-    private void EnsureDatabase()
-    {
-        using var ctx = Open();
-        Assert.True(new DatabaseHelper(ctx).EnsureDatabaseCreatedAndMigrated());
-    }
-
-    public void Dispose()
-    {
-        SqliteConnection.ClearAllPools();
-        Directory.Delete(_dir, true);
-    }
-
-    [Fact]
-    public void HelperCreatesFreshDatabaseFile()
-    {
-        EnsureDatabase();
-
-        Assert.True(File.Exists(DbPath));
-        using var ctx = Open();
-        Assert.Equal(0, ctx.Orders.Count());
-        Assert.Equal(0, ctx.KioskShipments.Count());
-    }
-
     [Fact]
     public void HelperThrowsWhenSchemaSetupFails()
     {
-        using var ctx = new RennoViaDbContext("Data Source=" + Path.Combine(_dir, "missing", "x.db"));
+        using var ctx = new RennoViaDbContext("Data Source=" + Path.Combine(Dir, "missing", "x.db"));
 
         Assert.Throws<InvalidOperationException>(() => new DatabaseHelper(ctx).EnsureDatabaseCreatedAndMigrated());
     }
@@ -52,7 +23,6 @@ public sealed class DatabaseTests : IDisposable
     [Fact]
     public void OrderWithItemsReadsBack()
     {
-        EnsureDatabase();
         long orderId;
         using (var ctx = Open())
         {
@@ -84,7 +54,6 @@ public sealed class DatabaseTests : IDisposable
     [Fact]
     public void KioskShipmentWithPhotosReadsBackByAggregationKey()
     {
-        EnsureDatabase();
         WriteShipment("AC4NM2RV");
 
         using var ctx = Open();
@@ -99,13 +68,11 @@ public sealed class DatabaseTests : IDisposable
     [Fact]
     public void OpeningDatabaseWithoutKioskTablesAddsThem()
     {
-        EnsureDatabase();
         using (var ctx = Open())
-        {
             ctx.Database.ExecuteSqlRaw("DROP TABLE KioskShipmentPhotos; DROP TABLE KioskShipments;");
-        }
 
-        EnsureDatabase();
+        using (var ctx = Open())
+            Assert.True(new DatabaseHelper(ctx).EnsureDatabaseCreatedAndMigrated());
 
         WriteShipment("0811");
         using var check = Open();

@@ -6,7 +6,6 @@ using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Resources;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Services;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels;
-using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using OrderPrintTool.Tests.Support;
 using Xunit;
@@ -21,49 +20,25 @@ namespace OrderPrintTool.Tests.Jobs;
 public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposable
 {
     private readonly ShopStandInFixture _shop;
-    private readonly string _dir = Directory.CreateTempSubdirectory("opt-jobs-").FullName;
-    private readonly List<ServiceProvider> _providers = new();
+    private readonly List<ProgramServices> _apps = new();
 
     public ScreenJobTests(ShopStandInFixture shop) => _shop = shop;
 
-    public void Dispose()
-    {
-        _providers.ForEach(p => p.Dispose());
-        SqliteConnection.ClearAllPools();
-        Directory.Delete(_dir, true);
-    }
+    public void Dispose() => _apps.ForEach(a => a.Dispose());
 
-    /// <summary>The program's services as App registers them; returns App's long-lived scope.</summary>
-    private IServiceProvider App(string? apiKey = null, Action<OrderPrintToolOption>? configure = null)
+    /// <summary>The program's services over a fresh database; returns App's long-lived scope.</summary>
+    private IServiceProvider App(Action<OrderPrintToolOption, string>? configure = null)
     {
-        var option = new OrderPrintToolOption { DatabaseFilePath = Path.Combine(_dir, "orderprinttool.db") };
-        option.Settings.ShopSync.BaseUrl = _shop.BaseUrl;
-        option.Settings.ShopSync.ApiKey = apiKey ?? _shop.ApiKey;
-        configure?.Invoke(option);
-        var services = new ServiceCollection();
-        services.AddOrderPrintToolServices(option);
-        services.AddSingleton<MainWindowViewModel>();
-        services.AddTransient<PullViewModel>();
-        services.AddTransient<InPrintQueueViewModel>();
-        services.AddTransient<SyncQueuePanelViewModel>();
-        var provider = services.BuildServiceProvider();
-        _providers.Add(provider);
-        Assert.True(provider.InitializeDatabase());
-        return provider.CreateScope().ServiceProvider;
-    }
-
-    private static async Task Until(Func<bool> done)
-    {
-        for (var i = 0; i < 600 && !done(); i++)
-            await Task.Delay(50);
-        Assert.True(done());
+        var app = new ProgramServices(_shop, configure);
+        _apps.Add(app);
+        return app.Provider.CreateScope().ServiceProvider;
     }
 
     private static async Task Pull(IServiceProvider app)
     {
         var pull = app.GetRequiredService<PullViewModel>();
         pull.PullNowCommand.Execute(null);
-        await Until(() => !pull.IsRunning);
+        await TestConfig.Until(() => !pull.IsRunning);
         Assert.False(pull.HasLastError, pull.LastError);
     }
 
@@ -84,7 +59,7 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
         Assert.Equal(Strings.Pull_NeverSynced, vm.LastOrdersSynced);
 
         vm.PullNowCommand.Execute(null);
-        await Until(() => !vm.IsRunning);
+        await TestConfig.Until(() => !vm.IsRunning);
 
         Assert.False(vm.HasLastError, vm.LastError);
         Assert.NotEqual(Strings.Pull_NeverSynced, vm.LastOrdersSynced);
@@ -94,17 +69,17 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
 
         vm.ForceFullPull = true;
         vm.PullNowCommand.Execute(null);
-        await Until(() => !vm.IsRunning);
+        await TestConfig.Until(() => !vm.IsRunning);
         Assert.Equal(string.Format(Strings.Pull_Report_Format, 6, 0, 3, 5), vm.LastReport);
     }
 
     [Fact]
     public async Task PullWithWrongKeyShowsErrorLine()
     {
-        var vm = App(apiKey: "wrong-key").GetRequiredService<PullViewModel>();
+        var vm = App((o, _) => o.Settings.ShopSync.ApiKey = "wrong-key").GetRequiredService<PullViewModel>();
 
         vm.PullNowCommand.Execute(null);
-        await Until(() => !vm.IsRunning);
+        await TestConfig.Until(() => !vm.IsRunning);
 
         Assert.True(vm.HasLastError);
         Assert.StartsWith(string.Format(Strings.Pull_Error_Format, string.Empty), vm.LastError);
@@ -128,14 +103,14 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
 
         vm.Rows.Single(r => r.ItemWpId == 5101).IsSelected = true;
         vm.MarkDoneCommand.Execute(null);
-        await Until(() => !vm.IsBusy);
+        await TestConfig.Until(() => !vm.IsBusy);
         Assert.Equal(5102, Assert.Single(vm.Rows).ItemWpId);
         Assert.Equal("done-print", await ShopPrintStatus(app, 1001, 5101));
 
         // A write queued elsewhere (the shop was down) goes out with Sync to shop.
         sync.Enqueue(LocalItemId(app, 5102), 1001, 5102, PrintStatusEnum.SkipPrint, "MarkSkip");
         vm.SyncCommand.Execute(null);
-        await Until(() => !vm.IsBusy);
+        await TestConfig.Until(() => !vm.IsBusy);
         Assert.Equal(string.Format(Strings.InPrintQueue_SyncDone_Format, 1, 0, 0), vm.StatusMessage);
         Assert.Empty(vm.Rows);
         Assert.Equal("skip-print", await ShopPrintStatus(app, 1001, 5102));
@@ -159,7 +134,7 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
         Assert.Equal("MarkSkip", Assert.Single(vm.FilteredRows).Source);
 
         vm.DrainCommand.Execute(null);
-        await Until(() => !vm.IsBusy);
+        await TestConfig.Until(() => !vm.IsBusy);
         Assert.Equal(string.Format(Strings.SyncPanel_Drain_Done_Format, 1, 0, 1), vm.StatusMessage);
         Assert.Equal((0, 1), (vm.PendingCount, vm.FailedCount));
         Assert.Equal(1, shell.SyncBadgeCount);
@@ -167,7 +142,7 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
 
         // Retry sends the refused write once more; the shop refuses it again.
         vm.RetryCommand.Execute(Assert.Single(vm.FilteredRows));
-        await Until(() => !vm.IsBusy);
+        await TestConfig.Until(() => !vm.IsBusy);
         Assert.Equal(2, _shop.Log.Split('\n').Count(l => l.Contains("PUT ") && l.Contains("/orders/1002/items/9999 ")));
         Assert.Equal(1, vm.FailedCount);
         Assert.Equal(1, shell.SyncBadgeCount);
@@ -176,18 +151,17 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
     [Fact]
     public async Task DrainTimerSendsQueuedStatusOnItsInterval()
     {
-        OrderPrintToolOption option = null!;
-        var app = App(configure: o => (option = o).Settings.Print.StatusSyncIntervalMinutes = 1);
+        var app = App((o, _) => o.Settings.Print.StatusSyncIntervalMinutes = 1);
         await Pull(app);
         var id = app.GetRequiredService<IPrintStatusSyncService>()
             .Enqueue(LocalItemId(app, 5301), 1003, 5301, PrintStatusEnum.InPrint, "Stage").Value.Value;
 
         // As App starts it (a singleton built over the root provider and the option).
-        var timer = new PrintStatusDrainTimer(_providers.Single(), option);
+        var timer = new PrintStatusDrainTimer(_apps.Single().Provider, _apps.Single().Option);
         timer.Start();
         try
         {
-            await Until(() => QueueState(app, id) == PrintStatusWriteQueueState.Succeeded);
+            await TestConfig.Until(() => QueueState(app, id) == PrintStatusWriteQueueState.Succeeded);
             Assert.Equal("in-print", await ShopPrintStatus(app, 1003, 5301));
         }
         finally

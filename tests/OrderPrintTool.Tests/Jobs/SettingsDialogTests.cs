@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
-using Avalonia;
 using Avalonia.Headless.XUnit;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint;
 using Ixnezo.Application.rennovia.Common.Data.Context;
@@ -11,7 +10,7 @@ using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Resources;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels;
 using Microsoft.Extensions.DependencyInjection;
-using OrderPrintTool.Tests.Gui;
+using OrderPrintTool.Tests.Support;
 using Xunit;
 using App = Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.App;
 
@@ -23,31 +22,10 @@ namespace OrderPrintTool.Tests.Jobs;
 /// </summary>
 public sealed class SettingsDialogTests
 {
-    /// <summary>Runs App's startup once, as ShellTests does, and waits for the main window.</summary>
-    private static async Task StartedAsync()
-    {
-        var app = Application.Current!;
-        if (app.ApplicationLifetime == null)
-        {
-            typeof(Application).GetField("_applicationLifetime", BindingFlags.NonPublic | BindingFlags.Instance)!
-                .SetValue(app, HeadlessApp.Desktop);
-            app.OnFrameworkInitializationCompleted();
-        }
-
-        await Until(() => HeadlessApp.Desktop.MainWindow is MainWindow);
-    }
-
-    private static async Task Until(Func<bool> done)
-    {
-        for (var i = 0; i < 200 && !done(); i++)
-            await Task.Delay(50);
-        Assert.True(done());
-    }
-
     [AvaloniaFact]
     public async Task FieldsLoadRevertRestoresAndSaveWritesFileThatTheProgramUses()
     {
-        await StartedAsync();
+        await HeadlessApp.MainWindowAsync();
         var option = App.GetRequiredService<OrderPrintToolOption>();
         var vm = App.GetRequiredService<SettingsViewModel>();
         Assert.Equal(option.Settings.ShopSync.BaseUrl, vm.ShopBaseUrl);
@@ -63,7 +41,7 @@ public sealed class SettingsDialogTests
         vm.KioskMediaAttachmentCategory = "Kiosk";
         vm.SelectedCultureItem = vm.AvailableCultures.Single(c => c.Tag == "cs-CZ");
         vm.SaveCommand.Execute(null);
-        await Until(() => !vm.IsSaving);
+        await TestConfig.Until(() => !vm.IsSaving);
 
         Assert.Equal(Strings.Settings_Saved, vm.StatusMessage);
         using (var doc = JsonDocument.Parse(File.ReadAllText(SettingsManager.SettingsFilePath)))
@@ -89,7 +67,7 @@ public sealed class SettingsDialogTests
     [AvaloniaFact]
     public async Task ClearDatabaseTakesTwoClicksAndEmptiesTheTables()
     {
-        await StartedAsync();
+        await HeadlessApp.MainWindowAsync();
         App.GetRequiredService<IPrintStatusSyncService>().Enqueue(1, 1001, 5101, PrintStatusEnum.InPrint, "Stage");
         var shell = App.GetRequiredService<MainWindowViewModel>();
         shell.RefreshSyncBadge();
@@ -99,7 +77,9 @@ public sealed class SettingsDialogTests
         vm.ClearDatabaseCommand.Execute(null);
         Assert.True(vm.IsClearConfirmArmed);
         vm.ClearDatabaseCommand.Execute(null);
-        await Until(() => vm.StatusMessage == Strings.Settings_Ui_ClearDatabase_Done);
+        // The wipe ends with the badge refresh it queues on the UI thread.
+        await TestConfig.Until(() => !vm.IsClearingDatabase);
+        Assert.Equal(Strings.Settings_Ui_ClearDatabase_Done, vm.StatusMessage);
 
         using var scope = App.CreateScope();
         var db = scope.ServiceProvider.GetRequiredService<RennoViaDbContext>();

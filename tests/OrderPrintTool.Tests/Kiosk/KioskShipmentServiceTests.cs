@@ -8,7 +8,6 @@ using Ixnezo.Application.rennovia.Common.Data.Repositories;
 using Ixnezo.Application.rennovia.Common.Integration;
 using Ixnezo.Application.rennovia.Common.Integration.Itfc.Dtos.Kiosk;
 using Microsoft.Extensions.Logging.Abstractions;
-using OrderPrintTool.Tests.Business;
 using OrderPrintTool.Tests.Support;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
@@ -16,7 +15,7 @@ using Xunit;
 
 namespace OrderPrintTool.Tests.Kiosk;
 
-public sealed class KioskShipmentServiceTests : BusinessTestBase, IClassFixture<ShopStandInFixture>
+public sealed class KioskShipmentServiceTests : DatabaseTestBase, IClassFixture<ShopStandInFixture>
 {
     private readonly ShopStandInFixture _shop;
     private readonly ShopSyncClient _client;

@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO.Compression;
 using System.Net;
 using System.Security.Cryptography;
@@ -7,6 +6,7 @@ using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Update;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Update.Dtos;
 using Ixnezo.Application.rennovia.Common.Business.Services.Update;
 using Ixnezo.Application.rennovia.Common.Data.Itfc;
+using OrderPrintTool.Tests.Support;
 using Xunit;
 
 namespace OrderPrintTool.Tests.Update;
@@ -37,31 +37,15 @@ public sealed class UpdateServiceTests : IDisposable
         Directory.Delete(_dir, recursive: true);
     }
 
-    [Theory]
-    [InlineData("999.0.0", true)]
-    [InlineData("0.0.1", false)]
-    public async Task Check_TellsWhetherTheManifestVersionIsNewer(string version, bool newer)
+    [Fact]
+    public async Task Check_AnOlderManifestVersionIsNotNewer()
     {
-        Serve(version, MakeZip(), _key);
+        Serve("0.0.1", MakeZip(), _key);
 
         var result = await CreateService(Path.Combine(_dir, "rennovia.Updater.exe")).CheckForUpdateAsync();
 
         Assert.True(result.IsSuccess);
-        Assert.Equal(newer, result.Value!.IsNewer);
-        Assert.Equal(version, result.Value.LatestVersion);
-    }
-
-    [Fact]
-    public async Task Download_AcceptsAGoodPackage()
-    {
-        var zip = MakeZip();
-        Serve("999.0.0", zip, _key);
-        var service = CreateService(Path.Combine(_dir, "rennovia.Updater.exe"));
-
-        var package = await service.DownloadAsync((await service.CheckForUpdateAsync()).Value!);
-
-        Assert.True(package.IsSuccess);
-        Assert.Equal(zip, File.ReadAllBytes(package.Value!.ZipPath));
+        Assert.Equal((false, "0.0.1"), (result.Value!.IsNewer, result.Value.LatestVersion));
     }
 
     [Theory]
@@ -84,7 +68,7 @@ public sealed class UpdateServiceTests : IDisposable
     }
 
     [Fact]
-    public async Task Install_StartsTheUpdaterWithThePackageAndAsksTheAppToExit()
+    public async Task CheckDownloadInstall_StartsTheUpdaterWithThePackageAndAsksTheAppToExit()
     {
         if (OperatingSystem.IsWindows()) return; // the stand-in updater below is a shell script
         // The installer is pointed at rennovia.Updater.exe; without it, it runs rennovia.Updater beside it.
@@ -92,16 +76,19 @@ public sealed class UpdateServiceTests : IDisposable
         var updater = Path.Combine(_dir, "rennovia.Updater");
         File.WriteAllText(updater, $"#!/bin/sh\nprintf '%s\\n' \"$@\" > '{argsFile}.tmp' && mv '{argsFile}.tmp' '{argsFile}'\n");
         File.SetUnixFileMode(updater, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
-        Serve("999.0.0", MakeZip(), _key);
+        var zip = MakeZip();
+        Serve("999.0.0", zip, _key);
         var service = CreateService(updater + ".exe");
-        var package = (await service.DownloadAsync((await service.CheckForUpdateAsync()).Value!)).Value!;
+        var check = (await service.CheckForUpdateAsync()).Value!;
+        Assert.True(check.IsNewer);
+        var package = (await service.DownloadAsync(check)).Value!;
+        Assert.Equal(zip, File.ReadAllBytes(package.ZipPath));
 
         var result = await service.ApplyAsync(package);
 
         Assert.True(result.IsSuccess);
         Assert.Equal(1, _exitRequests);
-        var sw = Stopwatch.StartNew();
-        while (!File.Exists(argsFile) && sw.Elapsed < TimeSpan.FromSeconds(10)) await Task.Delay(50);
+        await TestConfig.Until(() => File.Exists(argsFile));
         Assert.Equal(
             new[] { package.ZipPath, _dir, Path.Combine(_dir, "App.exe"), Environment.ProcessId.ToString() },
             File.ReadAllLines(argsFile));

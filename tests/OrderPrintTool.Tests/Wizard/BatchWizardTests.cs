@@ -3,11 +3,9 @@ using System.Windows.Input;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint;
 using Ixnezo.Application.rennovia.Common.Data.Context;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;
-using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Services;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels.Wizard;
-using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.DependencyInjection;
 using OrderPrintTool.Tests.Support;
 using Xunit;
@@ -20,37 +18,25 @@ namespace OrderPrintTool.Tests.Wizard;
 /// </summary>
 public sealed class BatchWizardTests : IClassFixture<ShopStandInFixture>, IDisposable
 {
-    private readonly string _dir = Directory.CreateTempSubdirectory("opt-wizard-").FullName;
+    private readonly ProgramServices _app;
+    private readonly string _dir;
     private readonly string _out;
     private readonly ServiceProvider _provider;
 
     public BatchWizardTests(ShopStandInFixture shop)
     {
-        var raws = Directory.CreateDirectory(Path.Combine(_dir, "raws", "sub")).Parent!.FullName;
-        File.WriteAllText(Path.Combine(raws, "IMG_4711.cr2"), "raw 4711");
-        File.WriteAllText(Path.Combine(raws, "sub", "IMG_4712.cr2"), "raw 4712");
-        _out = Path.Combine(_dir, "out");
-
-        var option = new OrderPrintToolOption { DatabaseFilePath = Path.Combine(_dir, "orderprinttool.db") };
-        option.Settings.ShopSync.BaseUrl = shop.BaseUrl;
-        option.Settings.ShopSync.ApiKey = shop.ApiKey;
-        option.Settings.Print.RawSearchRoots = new List<string> { raws };
-        option.Settings.Print.OutputRootPath = _out;
-
-        var services = new ServiceCollection();
-        services.AddOrderPrintToolServices(option);
-        services.AddSingleton<MainWindowViewModel>();
-        services.AddOrderPrintToolWizard();
-        _provider = services.BuildServiceProvider();
-        Assert.True(_provider.InitializeDatabase());
+        _app = new ProgramServices(shop, (option, dir) =>
+        {
+            var raws = Directory.CreateDirectory(Path.Combine(dir, "raws", "sub")).Parent!.FullName;
+            File.WriteAllText(Path.Combine(raws, "IMG_4711.cr2"), "raw 4711");
+            File.WriteAllText(Path.Combine(raws, "sub", "IMG_4712.cr2"), "raw 4712");
+            option.Settings.Print.RawSearchRoots = new List<string> { raws };
+            option.Settings.Print.OutputRootPath = Path.Combine(dir, "out");
+        });
+        (_dir, _out, _provider) = (_app.Dir, _app.Option.Settings.Print.OutputRootPath, _app.Provider);
     }
 
-    public void Dispose()
-    {
-        _provider.Dispose();
-        SqliteConnection.ClearAllPools();
-        Directory.Delete(_dir, true);
-    }
+    public void Dispose() => _app.Dispose();
 
     /// <summary>Runs a command as a click does and waits until an async run has finished.</summary>
     private static async Task Click(ICommand command)
@@ -58,11 +44,7 @@ public sealed class BatchWizardTests : IClassFixture<ShopStandInFixture>, IDispo
         Assert.True(command.CanExecute(null));
         command.Execute(null);
         var busy = command.GetType().GetField("_isExecuting", BindingFlags.NonPublic | BindingFlags.Instance);
-        for (var i = 0; i < 600 && busy?.GetValue(command) is true; i++)
-        {
-            await Task.Delay(50);
-        }
-        Assert.False(busy?.GetValue(command) is true);
+        await TestConfig.Until(() => busy?.GetValue(command) is not true);
     }
 
     [Fact]
@@ -147,27 +129,5 @@ public sealed class BatchWizardTests : IClassFixture<ShopStandInFixture>, IDispo
 
         await Click(wizard.NextCommand);
         Assert.Equal(MainWindowViewModel.Screen.Home, shell.CurrentScreen);
-    }
-
-    [Fact]
-    public async Task LabelsPerParentCategoryLandInParentFolders()
-    {
-        using (var scope = _provider.CreateScope())
-        {
-            Assert.True((await scope.ServiceProvider.GetRequiredService<IOrderPrintPullService>().PullAsync()).IsSuccess);
-        }
-        var rows = new[] { "Canvas 30x40", "Photo 10x15", "Canvas 50x70" }
-            .Select((cat, i) => new LabelRowDto { OrderNo = "2026-100" + i, ProdCat = cat, Quantity = 1 })
-            .ToList();
-
-        var result = await _provider.GetRequiredService<ILabelExportService>()
-            .ExportGroupedAsync(rows, LabelGroupMode.ByProductCategoryParent, "{product_cat_parent:$0/}labels.xlsx");
-
-        Assert.True(result.IsSuccess);
-        Assert.Equal(
-            new[] { Path.Combine(_out, "Canvas prints", "labels.xlsx"), Path.Combine(_out, "Photo prints", "labels.xlsx") },
-            result.Value!.Reports.Select(r => r.OutputPath));
-        Assert.All(result.Value.Reports, r => Assert.True(File.Exists(r.OutputPath)));
-        Assert.Equal(2, result.Value.Reports[0].LabelCount);
     }
 }

@@ -1,30 +1,26 @@
 using Ixnezo.Application.rennovia.Common.Data.Context;
-using Ixnezo.Application.rennovia.Common.Data.Helpers;
 using Ixnezo.Application.rennovia.Common.Data.Repositories;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Services;
-using Microsoft.Data.Sqlite;
+using OrderPrintTool.Tests.Support;
 using Xunit;
 
 namespace OrderPrintTool.Tests.Wizard;
 
-public sealed class LabelGroupSplitterTests : IDisposable
+public sealed class LabelGroupSplitterTests : DatabaseTestBase
 {
-    private readonly string _dir = Directory.CreateTempSubdirectory("opt-labels-").FullName;
     private readonly RennoViaDbContext _ctx;
     private readonly LabelGroupResolver _resolver;
 
     public LabelGroupSplitterTests()
     {
-        _ctx = new RennoViaDbContext("Data Source=" + Path.Combine(_dir, "orderprinttool.db"));
-        Assert.True(new DatabaseHelper(_ctx).EnsureDatabaseCreatedAndMigrated());
+        _ctx = Open();
         _resolver = new LabelGroupResolver(new ProductTreeRepository(_ctx), new ProductCategoryRepository(_ctx));
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         _ctx.Dispose();
-        SqliteConnection.ClearAllPools();
-        Directory.Delete(_dir, true);
+        base.Dispose();
     }
 
     private static List<LabelRowDto> Rows(params string[] categories) =>

@@ -6,23 +6,14 @@ namespace OrderPrintTool.Tests.Wizard;
 public class WildcardMatcherTests
 {
     [Fact]
-    public void PatternMatchesAnywhereIgnoringCase()
+    public void PatternMatchesAnywhereIgnoringCaseWithRegexCharactersAsThemselves()
     {
         Assert.True(WildcardMatcher.IsMatch("xxABcDyy", "ab?d"));
         Assert.True(WildcardMatcher.IsMatch("Digitální foto 10x15", "foto*15"));
         Assert.False(WildcardMatcher.IsMatch("abd", "ab?d"));
-    }
-
-    [Fact]
-    public void RegexCharactersMatchOnlyThemselves()
-    {
         Assert.False(WildcardMatcher.IsMatch("a-b", "a.b"));
         Assert.True(WildcardMatcher.IsMatch("a.b", "a.b"));
-    }
-
-    [Fact]
-    public void BlankPatternMatchesEverythingEvenNull()
-    {
+        // A blank pattern matches everything, even null.
         Assert.True(WildcardMatcher.IsMatch(null, " "));
         Assert.False(WildcardMatcher.IsMatch(null, "a"));
     }

@@ -5,6 +5,4 @@ namespace Ixnezo.Application.rennovia.Common.Integration.Itfc.Dtos.Kiosk;
 /// <summary>The shop's answer to a kiosk status change.</summary>
 public class KioskAckDto : IDto
 {
-    public string AggKey { get; set; } = string.Empty;
-    public string Status { get; set; } = string.Empty;
 }

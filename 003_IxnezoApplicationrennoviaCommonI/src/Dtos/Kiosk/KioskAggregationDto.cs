@@ -5,8 +5,5 @@ namespace Ixnezo.Application.rennovia.Common.Integration.Itfc.Dtos.Kiosk;
 /// <summary>A kiosk aggregation as the shop holds it.</summary>
 public class KioskAggregationDto : IDto
 {
-    public string AggKey { get; set; } = string.Empty;
     public string Status { get; set; } = string.Empty;
-    public string? ConfirmUrl { get; set; }
-    public List<KioskPhotoCreateDto> Photos { get; set; } = new();
 }

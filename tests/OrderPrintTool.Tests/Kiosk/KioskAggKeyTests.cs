@@ -1,7 +1,7 @@
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.Kiosk;
 using Xunit;
 
-namespace OrderPrintTool.Tests;
+namespace OrderPrintTool.Tests.Kiosk;
 
 public class KioskAggKeyTests
 {

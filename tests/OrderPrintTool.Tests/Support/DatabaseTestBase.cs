@@ -10,17 +10,18 @@ using Ixnezo.Application.rennovia.Common.Integration.Mappings;
 using Microsoft.Data.Sqlite;
 using Xunit;
 
-namespace OrderPrintTool.Tests.Business;
+namespace OrderPrintTool.Tests.Support;
 
 /// <summary>
-/// A temp folder with a SQLite database made the way the program makes it, plus the pieces the
-/// program's ServiceCollectionExtensions hands to the business services.
+/// A temp folder with a SQLite database made the way the program makes it (a context over
+/// "Data Source=" + path and a DatabaseHelper over it), plus the pieces the program's
+/// ServiceCollectionExtensions hands to the business services.
 /// </summary>
-public abstract class BusinessTestBase : IDisposable
+public abstract class DatabaseTestBase : IDisposable
 {
     protected readonly string Dir = Directory.CreateTempSubdirectory("opt-biz-").FullName;
 
-    protected BusinessTestBase()
+    protected DatabaseTestBase()
     {
         using var ctx = Open();
         Assert.True(new DatabaseHelper(ctx).EnsureDatabaseCreatedAndMigrated());
@@ -38,7 +39,7 @@ public abstract class BusinessTestBase : IDisposable
     protected static ShopSyncClient ShopClient(string baseUrl, string apiKey) =>
         new(new ShopApiOptions { BaseUrl = new Uri(baseUrl), ApiKey = apiKey }, retryPolicy: new DefaultRetryPolicy());
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         SqliteConnection.ClearAllPools();
         Directory.Delete(Dir, true);
