@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Avalonia.Threading;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint;
@@ -96,7 +97,7 @@ public class SyncQueuePanelViewModel : BaseViewModel
             if (SetProperty(ref _isBusy, value))
             {
                 (DrainCommand as AsyncRelayCommand)?.RaiseCanExecuteChanged();
-                (RetryCommand as AsyncRelayCommand)?.RaiseCanExecuteChanged();
+                (RetryCommand as AsyncRelayCommand<SyncQueueRowViewModel?>)?.RaiseCanExecuteChanged();
                 (RefreshCommand as AsyncRelayCommand)?.RaiseCanExecuteChanged();
             }
         }
@@ -114,9 +115,8 @@ public class SyncQueuePanelViewModel : BaseViewModel
         IsBusy = true;
         try
         {
-            // Loading runs off the UI thread, yet LoadFromDb fills Rows and sets counts directly;
-            // whether that is marshalled depends on the binding setup.
-            await Task.Run(LoadFromDb);
+            // LoadFromDb fills the bound Rows and sets the counts, so it runs on the UI thread.
+            await Dispatcher.UIThread.InvokeAsync(LoadFromDb);
         }
         finally
         {

@@ -1,3 +1,7 @@
+using Avalonia.Controls;
+using Avalonia.Headless.XUnit;
+using Avalonia.Threading;
+using Avalonia.VisualTree;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services.OrderPrint;
 using Ixnezo.Application.rennovia.Common.Data.Context;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;
@@ -6,6 +10,7 @@ using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Resources;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Services;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels;
+using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Views;
 using Microsoft.Extensions.DependencyInjection;
 using OrderPrintTool.Tests.Support;
 using Xunit;
@@ -116,7 +121,7 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
         Assert.Equal("skip-print", await ShopPrintStatus(app, 1001, 5102));
     }
 
-    [Fact]
+    [AvaloniaFact]
     public async Task SyncQueueWindowListsFiltersDrainsAndRetries()
     {
         var app = App();
@@ -127,9 +132,20 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
         sync.Enqueue(LocalItemId(app, 5202), 1002, 9999, PrintStatusEnum.SkipPrint, "MarkSkip");
         var shell = app.GetRequiredService<MainWindowViewModel>();
 
+        // As the badge opens it: the load starts, then the window is built over the view model.
         var vm = app.GetRequiredService<SyncQueuePanelViewModel>();
-        await vm.OnOpenedAsync();
-        Assert.Equal((2, 0), (vm.PendingCount, vm.FailedCount));
+        var offUiThread = 0;
+        vm.Rows.CollectionChanged += (_, _) => offUiThread += Dispatcher.UIThread.CheckAccess() ? 0 : 1;
+        vm.FilteredRows.CollectionChanged += (_, _) => offUiThread += Dispatcher.UIThread.CheckAccess() ? 0 : 1;
+        var opened = vm.OnOpenedAsync();
+        var window = new SyncQueueWindow { DataContext = vm };
+        window.Show();
+        await opened;
+        vm.RefreshCommand.Execute(null);
+        await TestConfig.Until(() => !vm.IsBusy);
+        await HeadlessApp.Settle();
+        Assert.Equal((2, 0, 0), (vm.PendingCount, vm.FailedCount, offUiThread));
+        Assert.Equal(2, window.GetVisualDescendants().OfType<ItemsControl>().Single().GetRealizedContainers().Count());
         vm.Filter = "*MarkSkip*";
         Assert.Equal("MarkSkip", Assert.Single(vm.FilteredRows).Source);
 
@@ -140,12 +156,27 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
         Assert.Equal(1, shell.SyncBadgeCount);
         Assert.Equal("done-print", await ShopPrintStatus(app, 1002, 5201));
 
-        // Retry sends the refused write once more; the shop refuses it again.
-        vm.RetryCommand.Execute(Assert.Single(vm.FilteredRows));
+        // A reopen rebuilds the rows while busy; the Retry buttons are told when loading starts and when it has ended.
+        var retryStates = new List<bool>();
+        vm.RetryCommand.CanExecuteChanged += (_, _) => retryStates.Add(vm.RetryCommand.CanExecute(null));
+        await vm.OnOpenedAsync();
+        await HeadlessApp.Settle();
+        Assert.Equal(new[] { false, true }, retryStates);
+        var retry = window.GetVisualDescendants().OfType<Button>().Single(b => b.IsVisible && b.Content as string == Strings.SyncPanel_Retry);
+        Assert.True(retry.IsEffectivelyEnabled);
+
+        // Retry resets the attempts and sends the refused write once more; the shop refuses it again.
+        retry.Command!.Execute(retry.CommandParameter);
         await TestConfig.Until(() => !vm.IsBusy);
         Assert.Equal(2, _shop.Log.Split('\n').Count(l => l.Contains("PUT ") && l.Contains("/orders/1002/items/9999 ")));
-        Assert.Equal(1, vm.FailedCount);
+        Assert.Equal((1, 1), (vm.FailedCount, Assert.Single(vm.FilteredRows).Attempts));
         Assert.Equal(1, shell.SyncBadgeCount);
+
+        // A row that is no longer in the queue cannot be retried.
+        vm.RetryCommand.Execute(new SyncQueueRowViewModel { QueueRowId = 999_999 });
+        await TestConfig.Until(() => !vm.IsBusy);
+        Assert.NotEqual(string.Empty, vm.StatusMessage);
+        window.Close();
     }
 
     [Fact]
