@@ -1,8 +1,10 @@
+using System.Globalization;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool;
+using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Resources;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Views;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Views.Wizard;
@@ -87,6 +89,23 @@ public sealed class ShellTests
         Assert.Empty(Directory.GetFiles(HeadlessApp.KioskInput));
         await shell.ShowHomeAsync();
         Assert.Empty(HeadlessApp.Errors.Messages);
+    }
+
+    [Fact]
+    public void Texts_follow_the_ui_culture_that_the_program_sets()
+    {
+        var before = CultureInfo.CurrentUICulture;
+        try
+        {
+            CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("cs-CZ");
+            Assert.Equal("Nastavení uloženo.", Strings.Settings_Saved);
+            CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");
+            Assert.Equal("Settings saved.", Strings.Settings_Saved);
+        }
+        finally
+        {
+            CultureInfo.CurrentUICulture = before;
+        }
     }
 
     private static ContentControl Host(MainWindow main) => main.FindControl<ContentControl>("ScreenHost")!;
