@@ -56,7 +56,8 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
     private static async Task<string> ShopPrintStatus(IServiceProvider app, long orderWpId, long itemWpId) =>
         (await app.GetRequiredService<IShopSyncClient>().OrderItems.GetAsync(orderWpId, null)).Values.Single(i => i.WpId == itemWpId).PrintStatus;
 
-    [Fact]
+    // On the UI thread, as the screen runs it: the pull's end (IsRunning, then the dates) is one step there.
+    [AvaloniaFact]
     public async Task PullScreenFillsDatabaseAndShowsReportAndDates()
     {
         var app = App();
@@ -67,10 +68,24 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
         await TestConfig.Until(() => !vm.IsRunning);
 
         Assert.False(vm.HasLastError, vm.LastError);
+        Assert.Equal(string.Format(Strings.Pull_Report_Format, 6, 4, 3, 5), vm.LastReport);
         Assert.NotEqual(Strings.Pull_NeverSynced, vm.LastOrdersSynced);
         Assert.NotEqual(Strings.Pull_NeverSynced, vm.LastRunFinished);
         using (var scope = app.CreateScope())
-            Assert.Equal(3, scope.ServiceProvider.GetRequiredService<RennoViaDbContext>().Orders.Count());
+        {
+            var ctx = scope.ServiceProvider.GetRequiredService<RennoViaDbContext>();
+            Assert.Equal(3, ctx.Orders.Count());
+            // Subcategory 11 hangs under category 10's tree node; item 5101 of order 1001 is linked to both.
+            var canvas = ctx.ProductCategories.Single(c => c.ExtRef == "product_category|10");
+            var canvas3040 = ctx.ProductCategories.Single(c => c.ExtRef == "product_category|11");
+            var parentNode = ctx.ProductTrees.Single(t => t.ProductCategoryId == canvas.Id);
+            Assert.Equal(parentNode.Id, ctx.ProductTrees.Single(t => t.ProductCategoryId == canvas3040.Id).ParentProductTreeId);
+            var order = ctx.Orders.Single(o => o.ExtRef == "order|1001");
+            Assert.Equal("2026-1001", order.OrderNumber);
+            var item = ctx.OrderItems.Single(i => i.ExtRef == "order_item|5101");
+            Assert.Equal((order.Id, canvas3040.Id), (item.OrderId, item.ProductCategoryId));
+            Assert.Equal(2, ctx.OrderItems.Count(i => i.OrderId == order.Id));
+        }
 
         vm.ForceFullPull = true;
         vm.PullNowCommand.Execute(null);
@@ -81,7 +96,8 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
     [Fact]
     public async Task PullWithWrongKeyShowsErrorLine()
     {
-        var vm = App((o, _) => o.Settings.ShopSync.ApiKey = "wrong-key").GetRequiredService<PullViewModel>();
+        var app = App((o, _) => o.Settings.ShopSync.ApiKey = "wrong-key");
+        var vm = app.GetRequiredService<PullViewModel>();
 
         vm.PullNowCommand.Execute(null);
         await TestConfig.Until(() => !vm.IsRunning);
@@ -89,6 +105,7 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
         Assert.True(vm.HasLastError);
         Assert.StartsWith(string.Format(Strings.Pull_Error_Format, string.Empty), vm.LastError);
         Assert.Equal(Strings.Pull_NeverSynced, vm.LastOrdersSynced);
+        Assert.True(app.GetRequiredService<IOrderPrintPullService>().GetStatus() is { IsRunning: false, LastRunSucceeded: false, LastError: not null });
     }
 
     [Fact]
@@ -175,7 +192,7 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
         // A row that is no longer in the queue cannot be retried.
         vm.RetryCommand.Execute(new SyncQueueRowViewModel { QueueRowId = 999_999 });
         await TestConfig.Until(() => !vm.IsBusy);
-        Assert.NotEqual(string.Empty, vm.StatusMessage);
+        Assert.Equal("Queue row 999999 not found", vm.StatusMessage);
         window.Close();
     }
 
