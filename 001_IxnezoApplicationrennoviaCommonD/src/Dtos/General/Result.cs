@@ -29,7 +29,7 @@ public class Result : IResult
 	/// <summary>
 	/// Gets a failure result instance with a default error.
 	/// </summary>
-	public static IResult Fail => new Result(false, new List<IError> { new Error("Operation failed", ErrorCodes.General.NoError, ErrorLevelEnum.Error) });
+	public static IResult Fail => new Result(false, new List<IError> { new Error("Operation failed", ErrorCodes.General.UnknownError, ErrorLevelEnum.Error) });
 
 	/// <summary>
 	/// Creates a failure result instance with the specified errors.
