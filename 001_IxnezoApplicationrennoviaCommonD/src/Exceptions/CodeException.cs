@@ -55,7 +55,7 @@ public class CodeException<TCodeEnum> : CodeException
 {
 	/// <summary>
 	/// The dictionary is static, so each closed generic type gets its own copy. It is filled once,
-	/// lazily, and writes to it are not synchronised.
+	/// lazily, and access to it is synchronised by locking on it.
 	/// </summary>
 	private static readonly IDictionary<int, string> _messageCache = new Dictionary<int, string>();
 
@@ -87,6 +87,9 @@ public class CodeException<TCodeEnum> : CodeException
     {
         int codeValue = Convert.ToInt32(code);
 
+        string template;
+        lock (_messageCache)
+        {
         // Fills the whole cache on first use only; it is never rebuilt after that.
         if (_messageCache.Count == 0)
         {
@@ -110,19 +113,21 @@ public class CodeException<TCodeEnum> : CodeException
                     if (customAttribs.Length == 1)
                     {
                         var attrib = (ErrorMessageAttribute)customAttribs[0];
-                        // If two members share one value, Add throws ArgumentException and the
-                        // cache is left partly filled.
-                        _messageCache.Add(value, attrib.ErrorMessage);
+                        // If two members share one value, the attribute text takes the entry.
+                        _messageCache[value] = attrib.ErrorMessage;
                     }
-                    else
+                    else if (!_messageCache.ContainsKey(value))
                     {
-                        _messageCache.Add(value, $"Error message code: {field.Name} [{value}]");
+                        _messageCache[value] = $"Error message code: {field.Name} [{value}]";
                     }
                 }
             }
         }
 
         // A code with no enum member throws KeyNotFoundException here.
-        return string.Format(_messageCache[codeValue], messageArguments);
+        template = _messageCache[codeValue];
+        }
+
+        return string.Format(template, messageArguments);
     }
 }
