@@ -112,9 +112,8 @@ public static class SettingsManager
             return false;
         }
 
-        // The result of Save is ignored, so this returns true even when the write failed.
-        Save(CreateDefault());
-        return true;
+        // Returns the result of Save, so this is false when the write failed.
+        return Save(CreateDefault());
     }
 
     /// <summary>
