@@ -85,11 +85,12 @@ public sealed class KioskFolderWatcher : IDisposable
             return false;
         }
 
+        FileSystemWatcher? w = null;
         try
         {
             // FileName covers create, delete and rename; Size and LastWrite catch files still
             // being written, and each write restarts the debounce.
-            var w = new FileSystemWatcher(_folder)
+            w = new FileSystemWatcher(_folder)
             {
                 NotifyFilter = NotifyFilters.FileName | NotifyFilters.Size | NotifyFilters.LastWrite,
                 IncludeSubdirectories = false,
@@ -107,6 +108,7 @@ public sealed class KioskFolderWatcher : IDisposable
         catch (Exception ex)
         {
             _logger?.LogWarning(ex, "Could not watch kiosk input folder {Folder}", _folder);
+            w?.Dispose();
             return false;
         }
     }
