@@ -66,11 +66,18 @@ public class LabelExportService : ILabelExportService
         // write to, so two exports going on at the same time will target the
         // same files (and crash on the second save). The caller is expected
         // to run a single ExportGroupedAsync at a time.
+        var usedDefaultNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         foreach (LabelGroup group in groups)
         {
             // Groups with no destination all get the timestamped name. Two groups within the same
-            // second would get the same path.
+            // second get a -N suffix so each keeps its own path.
             string groupDestination = ResolveDestination(group.DestinationFile);
+            if (string.IsNullOrWhiteSpace(group.DestinationFile))
+            {
+                groupDestination = System.IO.Path.Combine(
+                    System.IO.Path.GetDirectoryName(groupDestination) ?? string.Empty,
+                    LabelDestinationTemplate.Disambiguate(System.IO.Path.GetFileName(groupDestination), usedDefaultNames));
+            }
             // Workbooks are written one after another; a failed group records an error and the
             // loop moves on.
             LabelExportReportDto report = await WriteOneWorkbookAsync(group.Rows, group.ResolvedCellTemplate, groupDestination, ct);

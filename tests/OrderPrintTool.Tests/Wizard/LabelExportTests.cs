@@ -1,25 +1,25 @@
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
+using Ixnezo.Application.rennovia.Common.Data.Repositories;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Services;
+using Microsoft.Extensions.DependencyInjection;
+using OrderPrintTool.Tests.Support;
 using Xunit;
 
 namespace OrderPrintTool.Tests.Wizard;
 
-public sealed class LabelExportTests : IDisposable
+public sealed class LabelExportTests : DatabaseTestBase
 {
-    private readonly string _dir = Directory.CreateTempSubdirectory("opt-xlsx-").FullName;
+    private readonly OrderPrintToolOption _option = new();
     private readonly LabelExportService _service;
 
     public LabelExportTests()
     {
-        var option = new OrderPrintToolOption();
-        option.Settings.Print.OutputRootPath = _dir;
-        option.Settings.Print.LabelTemplate = "{order_no}{cr}{prod_cat}{cr}{prod_var_type_list}";
-        _service = new LabelExportService(option);
+        _option.Settings.Print.OutputRootPath = Dir;
+        _option.Settings.Print.LabelTemplate = "{order_no}{cr}{prod_cat}{cr}{prod_var_type_list}";
+        _service = new LabelExportService(_option);
     }
-
-    public void Dispose() => Directory.Delete(_dir, true);
 
     private static List<LabelRowDto> Rows() => new()
     {
@@ -45,14 +45,30 @@ public sealed class LabelExportTests : IDisposable
         Assert.True(result.IsSuccess);
         var report = Assert.Single(result.Value!.Reports);
         Assert.Empty(report.Errors);
-        Assert.Equal(Path.Combine(_dir, "labels.xlsx"), report.OutputPath);
+        Assert.Equal(Path.Combine(Dir, "labels.xlsx"), report.OutputPath);
         Assert.Equal(new[] { "1001\nMugs\nBR4 : 2\nBR8 : 1", "1002\nCards\nA5 : 1" }, ReadLabels(report.OutputPath));
+    }
+
+    [Fact]
+    public async Task GroupsWithoutADestinationEachKeepTheirOwnWorkbook()
+    {
+        using var ctx = Open();
+        using var services = new ServiceCollection()
+            .AddScoped(_ => new LabelGroupResolver(new ProductTreeRepository(ctx), new ProductCategoryRepository(ctx)))
+            .BuildServiceProvider();
+        var service = new LabelExportService(_option, services.GetRequiredService<IServiceScopeFactory>());
+
+        var result = await service.ExportGroupedAsync(Rows(), LabelGroupMode.ByProductCategory, null);
+
+        var paths = result.Value!.Reports.Select(r => r.OutputPath).ToList();
+        Assert.Equal(2, paths.Distinct().Count());
+        Assert.All(paths, path => Assert.Single(ReadLabels(path)));
     }
 
     [Fact]
     public async Task WorkbookThatCannotBeWrittenIsAFailedExport()
     {
-        File.WriteAllText(Path.Combine(_dir, "busy"), "a file, not a folder");
+        File.WriteAllText(Path.Combine(Dir, "busy"), "a file, not a folder");
 
         var result = await _service.ExportAsync(Rows(), Path.Combine("busy", "labels.xlsx"));
 
