@@ -120,7 +120,10 @@ public abstract class BaseViewModel : INotifyPropertyChanged
         set
         {
             if (SetProperty(ref _pageSize, value))
+            {
+                OnPropertyChanged(nameof(TotalPages));
                 OnPropertyChanged(nameof(PagingDisplay));
+            }
         }
     }
 
