@@ -443,6 +443,7 @@ public class KioskViewModel : BaseViewModel, IDisposable
         {
             IsFolderAvailable = false;
             GalleryMessage = FormatFolderMissing(folder);
+            foreach (var file in Files) file.ReleaseThumbnail();
             Files.Clear();
             SelectedFileCount = 0;
             return RefreshAttentionAsync();
@@ -561,6 +562,8 @@ public class KioskViewModel : BaseViewModel, IDisposable
             // A preview that shows a vanished file is closed.
             if (IsPreviewOpen && string.Equals(_previewFilePath, file.FilePath, StringComparison.OrdinalIgnoreCase)) ClosePreview();
             file.ReleaseThumbnail();
+            _thumbnails.Invalidate(file.FilePath);
+            _previews.Invalidate(file.FilePath);
             Files.Remove(file);
         }
 
@@ -720,6 +723,8 @@ public class KioskViewModel : BaseViewModel, IDisposable
                 var service = scope.ServiceProvider.GetRequiredService<IKioskShipmentService>();
                 return await service.CreateShipmentAsync(selected, progress, token);
             }, token);
+
+            if (_disposed) return;
 
             // A failed result shows all error messages one per line, or nothing if Errors is null,
             // and refreshes the attention count; the stage stays Processing with the error flag
