@@ -64,6 +64,9 @@ public abstract class PagedViewModel<TItem> : BaseViewModel, IAgendaViewModel
             {
                 CurrentPage = 1;
                 RefreshPagedView();
+                OnPropertyChanged(nameof(TotalPages));
+                OnPropertyChanged(nameof(CanGoToNextPage));
+                OnPropertyChanged(nameof(PageInfo));
             }
         }
     }
@@ -157,6 +160,8 @@ public abstract class PagedViewModel<TItem> : BaseViewModel, IAgendaViewModel
             // RefreshPagedView and filter a second time before the call just below.
             _currentPage = TotalPages;
             OnPropertyChanged(nameof(CurrentPage));
+            OnPropertyChanged(nameof(CanGoToPreviousPage));
+            OnPropertyChanged(nameof(PageInfo));
         }
 
         RefreshPagedView(filtered);
