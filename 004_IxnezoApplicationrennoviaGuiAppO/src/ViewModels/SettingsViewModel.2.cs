@@ -499,8 +499,9 @@ public class SettingsViewModel : BaseViewModel
     /// Deletes the rows of every locally-cached table via raw SQL
     /// (ExecuteSqlRaw). The database context is resolved from a dedicated
     /// <see cref="IServiceScope"/>, since it is a scoped service.
-    /// Each DELETE runs on its own; a failed statement is skipped and the
-    /// operator can simply click Clear again.
+    /// Each DELETE runs on its own; a failed statement does not stop the
+    /// rest, its error is thrown once all have run, and the operator can
+    /// click Clear again.
     /// </summary>
     private static void WipeAllTables()
     {
@@ -516,8 +517,8 @@ public class SettingsViewModel : BaseViewModel
 
         // Runs in this order, so rows that point at other tables (queue rows, order items, job
         // media) go before the tables they point to. A DELETE on a parent whose children still
-        // exist may be refused by the database, and with the catch below that table would stay
-        // full without any notice.
+        // exist may be refused by the database, and that table would then stay full, with the
+        // error thrown after the remaining statements have run.
         var statements = new[]
         {
             "DELETE FROM PrintStatusWriteQueueRows",
@@ -543,17 +544,22 @@ public class SettingsViewModel : BaseViewModel
         // Each statement runs on its own with no transaction around them, so a failure part way
         // leaves some tables cleared and others untouched. Clicking Clear again repeats every
         // DELETE, and tables already empty are unaffected.
+        var failures = new List<Exception>();
         foreach (var sql in statements)
         {
             try
             {
                 db.Database.ExecuteSqlRaw(sql);
             }
-            catch
+            catch (Exception ex)
             {
-                // Best-effort wipe — a single failure (e.g. table missing)
-                // is skipped and the remaining tables are still cleared.
+                // A single failure (e.g. table missing) does not stop the
+                // remaining tables being cleared; it is thrown after the loop.
+                failures.Add(ex);
             }
         }
+
+        if (failures.Count > 0)
+            throw new AggregateException(failures);
     }
 }
