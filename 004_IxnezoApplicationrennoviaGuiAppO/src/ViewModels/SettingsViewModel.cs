@@ -738,6 +738,7 @@ public class SettingsViewModel : BaseViewModel
             "SyncStates",
             "MigrationMarkers",
         };
+        Exception? firstError = null;
         foreach (string table in tables)
         {
             try
@@ -746,11 +747,13 @@ public class SettingsViewModel : BaseViewModel
                 // already cleared stay cleared when a later one fails.
                 context.Database.ExecuteSqlRaw("DELETE FROM " + table);
             }
-            catch
+            catch (Exception ex)
             {
                 /* A failing table does not stop the others;
                    the remaining tables are still cleared. */
+                firstError ??= ex;
             }
         }
+        if (firstError != null) throw firstError;
     }
 }
