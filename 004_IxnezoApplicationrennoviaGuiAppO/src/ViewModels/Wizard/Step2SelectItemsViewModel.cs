@@ -51,11 +51,11 @@ public class Step2SelectItemsViewModel : BaseViewModel, IWizardStep
     public ObservableCollection<OrderItemRowViewModel> Items { get; } = new();
 
     /// <summary>
-    /// Counts visible rows only, so a search that hides every selected row blocks Next even though
-    /// the selection is still kept.
+    /// Counts over the full list, so a search that hides every selected row does not block Next,
+    /// since the selection is still kept.
     /// </summary>
     public bool CanGoNext
-        => Items.Any(i => i.IsSelected);
+        => _all.Any(i => i.IsSelected);
 
     public int SelectedItemCount
     {
