@@ -209,7 +209,8 @@ namespace Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.ViewModels.Wizard
                 }
                 catch (Exception ex)
                 {
-                    _logger?.LogDebug(ex, "RebuildPlannedDestinations skipped row {Id}", row.ItemId);
+                    row.DestinationPath = string.Empty;
+                    _logger?.LogWarning(ex, "RebuildPlannedDestinations skipped row {Id}", row.ItemId);
                 }
             }
 
