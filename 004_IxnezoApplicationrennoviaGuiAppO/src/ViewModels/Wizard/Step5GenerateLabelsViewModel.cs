@@ -152,7 +152,7 @@ public class Step5GenerateLabelsViewModel : BaseViewModel, IWizardStep
         _logger = logger;
 
         ExportCommand = new AsyncRelayCommand(ExportAsync, () => !IsExporting);
-        SkipLabelsCommand = new RelayCommand(SkipLabels);
+        SkipLabelsCommand = new RelayCommand(SkipLabels, () => !IsExporting);
 
         SeedGroupModes();
         SeedTemplatePresets();
