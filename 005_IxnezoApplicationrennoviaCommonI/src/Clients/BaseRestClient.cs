@@ -166,9 +166,15 @@ public abstract class BaseRestClient
             {
                 if (response.IsSuccessStatusCode)
                 {
-                    var okEnvelope = await ApiEnvelopeReader.ReadAsync<TValue>(response, JsonOptions, ct);
-                    response.Dispose();
-                    return (response.StatusCode, okEnvelope, null);
+                    try
+                    {
+                        var okEnvelope = await ApiEnvelopeReader.ReadAsync<TValue>(response, JsonOptions, ct);
+                        return (response.StatusCode, okEnvelope, null);
+                    }
+                    finally
+                    {
+                        response.Dispose();
+                    }
                 }
 
                 // Non-success replies consult the policy; when it declines, the error body is
@@ -176,18 +182,22 @@ public abstract class BaseRestClient
                 var delay = RetryPolicy.GetNextDelay(attempt, statusCode, isIdempotent);
                 if (delay is not { } backOff)
                 {
-                    var envelope = await ApiEnvelopeReader.ReadAsync<TValue>(response, JsonOptions, ct);
-                    var status = response.StatusCode;
-                    response.Dispose();
-                    return (status, envelope, null);
+                    try
+                    {
+                        var envelope = await ApiEnvelopeReader.ReadAsync<TValue>(response, JsonOptions, ct);
+                        return (response.StatusCode, envelope, null);
+                    }
+                    finally
+                    {
+                        response.Dispose();
+                    }
                 }
 
                 Logger.LogWarning("Shop API {Status} for {Method} {Path}; retry #{Attempt} in {Delay}.", statusCode,
                     method, relativePath, attempt, backOff);
-                // The response is disposed only after the delay; if the delay is cancelled it is
-                // left undisposed.
-                await Task.Delay(backOff, ct);
+                // The response is disposed before the delay, so a cancelled delay leaves nothing open.
                 response.Dispose();
+                await Task.Delay(backOff, ct);
             }
             else
             {
