@@ -28,7 +28,8 @@ public static class OrderStatusMapper
     public static OrderStatus FromWire(string? wireStatus)
     {
         return string.IsNullOrEmpty(wireStatus) ||
-            !Enum.TryParse<OrderStatus>(wireStatus, ignoreCase: true, out OrderStatus parsed)
+            !Enum.TryParse<OrderStatus>(wireStatus, ignoreCase: true, out OrderStatus parsed) ||
+            !Enum.IsDefined(typeof(OrderStatus), parsed)
             ? OrderStatus.NotYetCreated
             : parsed;
     }

@@ -22,6 +22,7 @@ public static class OrderStatusMapper
         if (string.IsNullOrEmpty(wireStatus)) return OrderStatus.Concept;
         // Parsing ignores case, so processing maps to Processing.
         return Enum.TryParse<OrderStatus>(wireStatus, ignoreCase: true, out var parsed)
+               && Enum.IsDefined(typeof(OrderStatus), parsed)
             ? parsed
             : OrderStatus.Concept;
     }
