@@ -64,7 +64,9 @@ public sealed class LenientNullableDateTimeConverter : JsonConverter<DateTime?>
 
                 return parsed;
             case JsonTokenType.Number:
-                if (reader.TryGetInt64(out long epoch))
+                if (reader.TryGetInt64(out long epoch)
+                    && epoch >= DateTimeOffset.MinValue.ToUnixTimeSeconds()
+                    && epoch <= DateTimeOffset.MaxValue.ToUnixTimeSeconds())
                 {
                     return DateTimeOffset.FromUnixTimeSeconds(epoch).UtcDateTime;
                 }
@@ -124,7 +126,9 @@ public sealed class LenientDateTimeConverter : JsonConverter<DateTime>
 
                 return parsed;
             case JsonTokenType.Number:
-                if (reader.TryGetInt64(out long epoch))
+                if (reader.TryGetInt64(out long epoch)
+                    && epoch >= DateTimeOffset.MinValue.ToUnixTimeSeconds()
+                    && epoch <= DateTimeOffset.MaxValue.ToUnixTimeSeconds())
                 {
                     return DateTimeOffset.FromUnixTimeSeconds(epoch).UtcDateTime;
                 }

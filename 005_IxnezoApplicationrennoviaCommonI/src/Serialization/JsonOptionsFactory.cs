@@ -67,7 +67,9 @@ public sealed class LenientNullableDateTimeConverter : JsonConverter<DateTime?>
             case JsonTokenType.Number:
                 // A whole JSON number is read as Unix seconds. Fractional numbers fail TryGetInt64
                 // and become null.
-                if (reader.TryGetInt64(out var unix))
+                if (reader.TryGetInt64(out var unix)
+                    && unix >= DateTimeOffset.MinValue.ToUnixTimeSeconds()
+                    && unix <= DateTimeOffset.MaxValue.ToUnixTimeSeconds())
                     return DateTimeOffset.FromUnixTimeSeconds(unix).UtcDateTime;
                 return null;
             default:
@@ -113,7 +115,9 @@ public sealed class LenientDateTimeConverter : JsonConverter<DateTime>
                     return default;
                 return parsed;
             case JsonTokenType.Number:
-                if (reader.TryGetInt64(out var unix))
+                if (reader.TryGetInt64(out var unix)
+                    && unix >= DateTimeOffset.MinValue.ToUnixTimeSeconds()
+                    && unix <= DateTimeOffset.MaxValue.ToUnixTimeSeconds())
                     return DateTimeOffset.FromUnixTimeSeconds(unix).UtcDateTime;
                 return default;
             default:
