@@ -121,15 +121,16 @@ public static class ProtectionValueCodec
     /// or item delimiters. Used by the encoder to skip the base64 wrap on the
     /// common path.</summary>
     public static bool IsItemSafe(string item)
-        => !string.IsNullOrEmpty(item) && item.IndexOfAny(new[] { ';', ',' }) < 0;
+        => !string.IsNullOrEmpty(item) && item.IndexOfAny(new[] { ';', ',' }) < 0
+           && !item.StartsWith(Base64Marker, StringComparison.Ordinal);
 
     private static string EscapeItem(string item)
         => IsItemSafe(item) ? item : Base64Marker + Convert.ToBase64String(Encoding.UTF8.GetBytes(item));
 
     private static string UnescapeItem(string raw)
     {
-        // A plain item that itself starts with "b64:" contains neither delimiter, so Encode writes
-        // it unwrapped; Decode then tries to base64-decode it.
+        // A plain item that itself starts with "b64:" is wrapped by Encode, so any item carrying
+        // the marker here is an escaped one.
         if (!raw.StartsWith(Base64Marker, StringComparison.Ordinal)) return raw;
         try
         {
