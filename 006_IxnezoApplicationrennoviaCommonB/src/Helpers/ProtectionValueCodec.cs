@@ -117,12 +117,13 @@ public static class ProtectionValueCodec
     }
 
     /// <summary>
-    /// Returns a value indicating if the item may take the plain form, i.e. it is non-empty and free of the '&#59;' and
-    /// '&#44;' delimiters; an unsafe item is stored in the Base64-marked form instead.
+    /// Returns a value indicating if the item may take the plain form, i.e. it is non-empty, free of the '&#59;' and
+    /// '&#44;' delimiters and does not begin with the Base64 marker; an unsafe item is stored in the Base64-marked form instead.
     /// </summary>
     /// <param name="item">The item to test.</param>
     /// <returns>True when the plain form is safe; otherwise false.</returns>
-    public static bool IsItemSafe(string item) => !string.IsNullOrEmpty(item) && item.IndexOfAny([';', ',']) < 0;
+    public static bool IsItemSafe(string item) => !string.IsNullOrEmpty(item) && item.IndexOfAny([';', ',']) < 0
+        && !item.StartsWith(Base64Marker, StringComparison.Ordinal);
 
     /// <summary>
     /// Escapes a single item, using the plain form when safe, otherwise the Base64-marked form.
