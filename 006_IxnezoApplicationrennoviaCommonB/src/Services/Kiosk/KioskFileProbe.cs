@@ -47,10 +47,11 @@ public static class KioskFileProbe
             try
             {
                 info = new FileInfo(path);
+                _ = info.Length;
             }
             catch (IOException)
             {
-                // When FileInfo cannot be created, this poll cannot succeed and the last recorded
+                // When FileInfo cannot be created or read, this poll cannot succeed and the last recorded
                 // length and time are kept.
                 info = null;
             }
