@@ -285,7 +285,9 @@ public class MediaService : BaseService, IMediaService
 
             // Взимаме IQueryable от репозиторито за оптимизация
             var mediasQuery = _mediaRepository.GetByFileName(fileName, includeRelated, includeTransient);
-            var dtoList = Mapper.Map<IEnumerable<MediaDto>>(mediasQuery);
+            var dtoList = Mapper.Map<IEnumerable<MediaDto>>(paging.IsDisabled
+                ? mediasQuery
+                : mediasQuery.Skip(paging.Page * paging.PageSize).Take(paging.PageSize));
 
             Logger.LogInformation("Found {Count} media items with fileName: {FileName}", dtoList.Count(), fileName);
             return ValuesResult<MediaDto>.Success(dtoList);
