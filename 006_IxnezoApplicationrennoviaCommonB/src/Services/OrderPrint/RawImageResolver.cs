@@ -252,7 +252,7 @@ public class RawImageResolver : IPrintRawIndex
                 bucket.Add(path);
             }
         }
-        catch (Exception ex)
+        catch (Exception ex) when (ex is not OperationCanceledException)
         {
             _logger?.LogWarning(ex, "Failed to enumerate RAW root '{Root}'", root);
         }
