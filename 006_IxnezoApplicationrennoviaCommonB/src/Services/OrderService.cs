@@ -433,7 +433,7 @@ public class OrderService : BaseService, IOrderService
             }
 
             // DELETE items in DB but not in payload
-            var itemsToDelete = existingItems.Where(i => i.ExtRef != null && !seenExtRefs.Contains(i.ExtRef));
+            var itemsToDelete = existingItems.Where(i => !string.IsNullOrEmpty(i.ExtRef) && !seenExtRefs.Contains(i.ExtRef));
             foreach (var itemToDelete in itemsToDelete)
             {
                 _orderItemRepository.Delete(itemToDelete.Id);
