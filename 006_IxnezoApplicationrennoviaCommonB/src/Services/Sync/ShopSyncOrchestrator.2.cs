@@ -281,6 +281,7 @@ public partial class ShopSyncOrchestrator : BaseService, IShopSyncOrchestrator
             ? null
             : _cursorRepository.GetCursor(EntityOrder, SyncDirection.Pull)?.LastSynced;
         var query = since is null ? null : new OrderListQueryDto { Since = since };
+        bool itemsFailed = false;
 
         while (true)
         {
@@ -305,9 +306,16 @@ public partial class ShopSyncOrchestrator : BaseService, IShopSyncOrchestrator
                     ? ExtRefBuilder.Encode(EntityOrder, wire.WpId)
                     : wire.ExtRef;
 
-                // Items are fetched per order. If this call fails, the order is still upserted
-                // with an empty item list.
+                // Items are fetched per order. If this call fails, the order is skipped and the
+                // cursor is left where it was.
                 var itemsResult = await _shopClient.OrderItems.GetAsync(wire.WpId, null, ct);
+                if (!itemsResult.IsSuccess)
+                {
+                    Logger.LogWarning("Pull order items for '{ExtRef}' (wp_id={WpId}) failed: {Errors}",
+                        orderDto.ExtRef, wire.WpId, string.Join("; ", itemsResult.Errors.Select(e => e.Message)));
+                    itemsFailed = true;
+                    continue;
+                }
                 var itemDtos = new List<OrderItemDto>();
                 if (itemsResult.IsSuccess)
                 {
@@ -350,7 +358,7 @@ public partial class ShopSyncOrchestrator : BaseService, IShopSyncOrchestrator
             page++;
         }
 
-        if (pulled > 0)
+        if (pulled > 0 && !itemsFailed)
             _cursorRepository.SetCursor(EntityOrder, SyncDirection.Pull, mostRecent ?? DateTime.UtcNow, null);
         Logger.LogInformation("Shop sync: pulled {Count} orders.", pulled);
         return pulled;
