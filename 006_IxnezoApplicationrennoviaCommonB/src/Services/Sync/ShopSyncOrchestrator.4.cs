@@ -38,6 +38,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Sync
             var terms = pending.Where(p => p.ParentPropertyId.HasValue && p.ParentPropertyId.Value != 0L).ToList();
 
             var pushed = 0;
+            var failed = false;
             var newest = since;
             // Attributes come before terms, so a term's parent has already been pushed in this
             // same run when the term is sent.
@@ -64,6 +65,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Sync
                         property.Code, string.Join("; ", upsert.Errors.Select(e => e.Message)));
                     // A failed push leaves ExtRef and LastSynced unchanged, so the row stays
                     // pending and is picked up again on the next run.
+                    failed = true;
                     continue;
                 }
 
@@ -83,9 +85,9 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Sync
                 ReportProgress("Pushing global properties", pushed, pending.Count, 14 + 10 * pushed / pending.Count);
             }
 
-            // The cursor moves only when at least one push succeeded. It is set to the newest
-            // LastSynced from this run.
-            if (pushed > 0 && newest.HasValue) {
+            // The cursor moves only when at least one push succeeded and none failed. It is set
+            // to the newest LastSynced from this run.
+            if (pushed > 0 && !failed && newest.HasValue) {
                 _cursorRepository.SetCursor(EntityGlobalProperty, SyncDirection.Push, newest, null);
             }
 
