@@ -37,16 +37,22 @@ public partial class ShopSyncOrchestrator : BaseService, IShopSyncOrchestrator
 
         var pushed = 0;
         DateTime? maxProcessed = since;
+        var anyFailed = false;
         foreach (var category in pending)
         {
             ct.ThrowIfCancellationRequested();
             string? parentExtRef = null;
-            // The parent is linked by its shop reference; a parent not yet pushed gives a null
-            // ParentExtRef for this run.
+            // The parent is linked by its shop reference; a child whose parent is not yet pushed
+            // waits for a later run.
             if (category.ParentMediaCategoryId.HasValue)
             {
                 var parent = _mediaCategoryRepository.Get(category.ParentMediaCategoryId.Value);
                 parentExtRef = parent?.ExtRef;
+                if (parent != null && parentExtRef == null)
+                {
+                    anyFailed = true;
+                    continue;
+                }
             }
 
             var dto = new MediaCategorySyncDto
@@ -71,6 +77,7 @@ public partial class ShopSyncOrchestrator : BaseService, IShopSyncOrchestrator
                 Logger.LogWarning("Push media category {Code} failed: {Message}", category.Code, string.Join("; ", result.Errors.Select(e => e.Message)));
                 // A failed category keeps its old ExtRef and LastSynced, so the selection picks it
                 // up again next run.
+                anyFailed = true;
                 continue;
             }
 
@@ -86,9 +93,9 @@ public partial class ShopSyncOrchestrator : BaseService, IShopSyncOrchestrator
             ReportProgress("Pushing media categories", pushed, pending.Count, 25 + (10 * pushed / pending.Count));
         }
 
-        // The cursor only moves when something was pushed, and only forward to the latest sync
-        // time seen.
-        if (pushed > 0 && maxProcessed.HasValue)
+        // The cursor only moves when something was pushed and nothing is left pending, and only
+        // forward to the latest sync time seen.
+        if (pushed > 0 && maxProcessed.HasValue && !anyFailed)
         {
             _cursorRepository.SetCursor(EntityMediaCategory, SyncDirection.Outbound, maxProcessed.Value);
         }
