@@ -59,6 +59,7 @@ public partial class ShopSyncOrchestrator : BaseService, IShopSyncOrchestrator
         var total = products.Count;
         var index = 0;
         DateTime? lastSynced = since;
+        var anyFailed = false;
 
         foreach (var product in products)
         {
@@ -150,6 +151,7 @@ public partial class ShopSyncOrchestrator : BaseService, IShopSyncOrchestrator
                     string.Join("; ",
                         result.Errors.Select(
                             e => e.Message)));
+                anyFailed = true;
                 continue;
             }
             else
@@ -187,9 +189,9 @@ public partial class ShopSyncOrchestrator : BaseService, IShopSyncOrchestrator
                 55 + 15 * index / total);
         }
 
-        // The cursor is left untouched when nothing succeeded, so an all-failed run does not skip
-        // those products next time.
-        if (index > 0 && lastSynced.HasValue)
+        // The cursor is left untouched when nothing succeeded or any push failed, so a failed
+        // product is not skipped next time.
+        if (index > 0 && !anyFailed && lastSynced.HasValue)
         {
             _cursorRepository.SetCursor(
                 EntityProduct,
