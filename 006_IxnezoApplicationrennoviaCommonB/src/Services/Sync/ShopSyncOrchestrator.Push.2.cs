@@ -45,6 +45,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Sync
             }
 
             var pushed = 0;
+            var anyFailed = false;
             DateTime? maxSynced = since;
             foreach (var cat in items)
             {
@@ -77,6 +78,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Sync
                 {
                     Logger.LogWarning("Push category {Code} failed: {Message}", cat.Code,
                         string.Join("; ", result.Errors.Select(e => e.Message)));
+                    anyFailed = true;
                     continue;
                 }
 
@@ -96,8 +98,8 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Sync
                 ReportProgress("Pushing product categories", pushed, items.Count, 10 + (60 * pushed / items.Count));
             }
 
-            // The cursor only moves when at least one push succeeded.
-            if (pushed > 0 && maxSynced.HasValue)
+            // The cursor only moves when at least one push succeeded and none failed.
+            if (pushed > 0 && !anyFailed && maxSynced.HasValue)
                 _cursorRepository.SetCursor(EntityProductCategory, SyncDirection.Outbound, maxSynced, null);
 
             return pushed;
