@@ -31,10 +31,11 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services.Sync
                 .Where(m => m.ExtRef == null
                     || (m.Changed != null && (m.LastSynced == null || m.Changed > m.LastSynced)));
 
-            // With a cursor, changed rows must also be newer than it; rows with no Changed stamp
-            // pass this filter.
+            // With a cursor, changed rows must also be newer than it unless they are still not
+            // synced since their last change; rows with no Changed stamp pass this filter.
             if (since.HasValue)
-                query = query.Where(m => m.Changed == null || m.Changed > since);
+                query = query.Where(m => m.Changed == null || m.Changed > since
+                    || m.LastSynced == null || m.Changed > m.LastSynced);
 
             var items = query.ToList();
             if (items.Count == 0)
