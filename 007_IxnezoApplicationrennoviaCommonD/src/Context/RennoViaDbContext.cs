@@ -405,7 +405,7 @@ public class RennoViaDbContext : DbContext
         {
             // Runs at most once per database, because MarkApplied records the marker afterwards.
             // Rewriting level 2 to 1 with method bit 2 and level 3 to 1 with bit 4 must come
-            // before the password backfill, so those rows are already level 1 when it runs.
+            // before the password backfill, which skips rows that already carry bit 2 or 4.
             int roleRows = Database.ExecuteSqlRaw(
                 "UPDATE ProductCategories SET ProtectionLevel = 1, ProtectionMethods = (ProtectionMethods | 2) WHERE ProtectionLevel = 2");
             int userRows = Database.ExecuteSqlRaw(
@@ -414,7 +414,7 @@ public class RennoViaDbContext : DbContext
             // string looks like a hash — leave role-string and empty rows alone
             // (the Protected UI now reads value as strictly password).
             int passwordRows = Database.ExecuteSqlRaw(
-                "UPDATE ProductCategories SET ProtectionMethods = (ProtectionMethods | 1) WHERE ProtectionLevel = 1 AND (ProtectionMethods & 1) = 0 AND ProtectionValue IS NOT NULL AND ProtectionValue <> ''");
+                "UPDATE ProductCategories SET ProtectionMethods = (ProtectionMethods | 1) WHERE ProtectionLevel = 1 AND (ProtectionMethods & 7) = 0 AND ProtectionValue IS NOT NULL AND ProtectionValue <> ''");
             int total = roleRows + userRows + passwordRows;
             if (total > 0)
             {

@@ -33,6 +33,26 @@ public sealed class DatabaseTests : DatabaseTestBase
         Assert.NotNull(new KioskShipmentRepository(check).GetByAggKey("0811"));
     }
 
+    [Fact]
+    public void UpgradeGivesOldRoleRulesNoPasswordFlag()
+    {
+        using (var ctx = Open())
+        {
+            ctx.ProductCategories.AddRange(
+                new ProductCategory { Name = "Club", Code = "club", ProtectionLevel = ProtectionLevel.Private, ProtectionValue = "customer" },
+                new ProductCategory { Name = "Safe", Code = "safe", ProtectionLevel = ProtectionLevel.Protected, ProtectionValue = "secret" });
+            ctx.SaveChanges();
+            ctx.Database.ExecuteSql($"DELETE FROM MigrationMarkers WHERE Marker = {"pcat_protection_level_v1"}");
+        }
+
+        using (var ctx = Open())
+            Assert.True(new DatabaseHelper(ctx).EnsureDatabaseCreatedAndMigrated());
+
+        using var check = Open();
+        Assert.Equal(new[] { ProtectionMethods.Role, ProtectionMethods.Password },
+            check.ProductCategories.OrderBy(c => c.Code).Select(c => c.ProtectionMethods));
+    }
+
     private void WriteShipment(string aggKey)
     {
         using var ctx = Open();
