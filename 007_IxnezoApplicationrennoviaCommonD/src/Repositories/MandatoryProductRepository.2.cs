@@ -64,6 +64,8 @@ namespace Ixnezo.Application.rennovia.Common.Data.Repositories
 			if (!paging.IsDisabled && paging.PageSize > 0)
 			{
 				query = query
+					.OrderBy(m => m.ProductCategoryId)
+					.ThenBy(m => m.ProductId)
 					.Skip(paging.Page * paging.PageSize)
 					.Take(paging.PageSize);
 			}
