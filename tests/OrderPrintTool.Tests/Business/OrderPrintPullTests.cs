@@ -4,6 +4,7 @@ using Ixnezo.Application.rennovia.Common.Data.Context;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Enumerations;
 using Ixnezo.Application.rennovia.Common.Data.Repositories;
 using Ixnezo.Application.rennovia.Common.Integration;
+using Ixnezo.Application.rennovia.Common.Integration.Configuration;
 using Ixnezo.Application.rennovia.Common.Integration.Itfc.Dtos.OrderItems;
 using Microsoft.Extensions.Logging.Abstractions;
 using OrderPrintTool.Tests.Support;
@@ -56,5 +57,46 @@ public sealed class OrderPrintPullTests : DatabaseTestBase, IClassFixture<ShopSt
             Assert.True(ctx.Orders.Single(o => o.ExtRef == "order|1002").LastSynced < afterFirstPull);
             Assert.Equal(PrintStatusEnum.InPrint, ctx.OrderItems.Single(i => i.ExtRef == "order_item|5101").PrintStatus);
         }
+    }
+
+    [Fact]
+    public async Task FailedItemReadKeepsTheStoredItemsAndTheCursor()
+    {
+        var handler = new ItemsOfOrder1001Fail { InnerHandler = new HttpClientHandler() };
+        using var http = new HttpClient(handler);
+        using var client = new ShopSyncClient(new ShopApiOptions { BaseUrl = new Uri(_shop.BaseUrl), ApiKey = _shop.ApiKey }, http,
+            retryPolicy: new DefaultRetryPolicy());
+        DateTime? cursor;
+        PrintStatusEnum status;
+        using (var ctx = Open())
+        {
+            Assert.True((await PullService(ctx, client).PullAsync()).IsSuccess);
+            cursor = ctx.ShopSyncCursors.Single(c => c.EntityType == "order").LastSynced;
+            status = ctx.OrderItems.Single(i => i.ExtRef == "order_item|5101").PrintStatus;
+        }
+
+        Assert.True((await client.OrderItems.UpdateAsync(1001, 5101, new OrderItemUpdateDto { PrintStatus = "done-print" }, null)).IsSuccess);
+        handler.Failing = true;
+        using (var ctx = Open())
+        {
+            Assert.True((await PullService(ctx, client).PullAsync()).IsSuccess);
+        }
+
+        using (var ctx = Open())
+        {
+            Assert.Equal(status, ctx.OrderItems.Single(i => i.ExtRef == "order_item|5101" && !i.Deleted).PrintStatus);
+            Assert.Equal(cursor, ctx.ShopSyncCursors.Single(c => c.EntityType == "order").LastSynced);
+        }
+    }
+
+    /// <summary>Once <see cref="Failing"/> is set, the shop answers 503 to the item list of order 1001.</summary>
+    private sealed class ItemsOfOrder1001Fail : DelegatingHandler
+    {
+        public bool Failing { get; set; }
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken ct) =>
+            Failing && request.RequestUri!.AbsolutePath.EndsWith("/orders/1001/items")
+                ? Task.FromResult(new HttpResponseMessage(System.Net.HttpStatusCode.ServiceUnavailable))
+                : base.SendAsync(request, ct);
     }
 }

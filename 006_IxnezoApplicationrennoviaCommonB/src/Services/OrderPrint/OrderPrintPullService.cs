@@ -346,6 +346,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
         int orders = 0;
         int items = 0;
         int page = 0;
+        bool itemsFailed = false;
         DateTime? mostRecent = null;
 
         // `since` is the cursor lower-bound: only orders that have been modified since the last
@@ -388,9 +389,15 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
                     : wire.ExtRef;
                 dto.LastSynced = DateTime.UtcNow;
 
-                // If fetching the items fails, the order is still upserted, with an empty item
-                // list.
+                // If fetching the items fails, the order is skipped and the cursor is left where
+                // it was, since an empty item list would delete the stored items.
                 IValuesResult<OrderItemSyncDto> itemBatch = await _shopClient.OrderItems.GetAsync(wire.WpId, (string?)null, ct);
+                if (!itemBatch.IsSuccess)
+                {
+                    Logger.LogWarning("Pull items of order '{ExtRef}': {Errors}", dto.ExtRef, JoinErrors(itemBatch.Errors));
+                    itemsFailed = true;
+                    continue;
+                }
                 List<OrderItemDto> itemsForOrder = new();
                 if (itemBatch.IsSuccess)
                 {
@@ -448,7 +455,7 @@ public class OrderPrintPullService : BaseService, IOrderPrintPullService
             page++;
         }
 
-        if (orders > 0)
+        if (orders > 0 && !itemsFailed)
         {
             _cursorRepo.SetCursor(EntityOrder, SyncDirection.FromProd, mostRecent ?? DateTime.UtcNow, null);
         }
