@@ -57,7 +57,7 @@ public class MandatoryProductRepository : IMandatoryProductRepository
     // Page is zero-based. For example, Page 2 with PageSize 10 skips 20 rows and takes 10. A
     // disabled paging or a PageSize of 0 returns every row.
     if (!paging.IsDisabled && paging.PageSize > 0)
-      q = q.Skip(paging.Page * paging.PageSize).Take(paging.PageSize);
+      q = q.OrderBy(m => m.ProductCategoryId).ThenBy(m => m.ProductId).Skip(paging.Page * paging.PageSize).Take(paging.PageSize);
     return q;
   }
 
