@@ -84,6 +84,7 @@ public static class ApiEnvelopeReader
     public static ErrorLevelEnum ParseLevel(string? wireLevel)
     {
         return string.IsNullOrEmpty(wireLevel) || !Enum.TryParse<ErrorLevelEnum>(wireLevel, ignoreCase: true, out var parsed)
+               || !Enum.IsDefined(typeof(ErrorLevelEnum), parsed)
             ? ErrorLevelEnum.Error
             : parsed;
     }

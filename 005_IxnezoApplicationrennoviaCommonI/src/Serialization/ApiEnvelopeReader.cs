@@ -95,8 +95,9 @@ public static class ApiEnvelopeReader
         // A missing level counts as Error, the most common case on failure replies.
         if (string.IsNullOrEmpty(wireLevel))
             return ErrorLevelEnum.Error;
-        // Names match case-insensitively; any text that does not parse also becomes Error.
+        // Names match case-insensitively; any text that names no level, a number included, becomes Error.
         return Enum.TryParse<ErrorLevelEnum>(wireLevel, ignoreCase: true, out var parsed)
+               && Enum.IsDefined(typeof(ErrorLevelEnum), parsed)
             ? parsed
             : ErrorLevelEnum.Error;
     }
