@@ -4,6 +4,7 @@
  * goes through the shared base methods. Only reserve post-processes its result, turning the
  * service's 5009 error code into 6205 before the caller sees it.
  */
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.General;
 using Ixnezo.Application.rennovia.Common.Integration.Itfc.Clients;
 using Ixnezo.Application.rennovia.Common.Integration.Itfc.Configuration;
@@ -42,14 +43,14 @@ public class KioskClient(
         // A null error collection is treated as empty, which finds no 5009 and hands the original
         // failure back.
         var errors = result.Errors?.ToList() ?? new List<IError>();
-        if (!errors.Any(e => e.Code == 5009))
+        if (!errors.Any(e => e.Code == ErrorCodes.Integration.VersionConflict))
             return result;
 
         // Each 5009 error is rebuilt with code 6205 and keeps its message, level and timestamp.
         // Other errors keep their place, so [5009, 4000] becomes [6205, 4000] in a new failure
         // result.
         return ValueResult<KioskAggregationDto>.Failure(errors
-            .Select(e => e.Code == 5009
+            .Select(e => e.Code == ErrorCodes.Integration.VersionConflict
                 ? (IError)new Error(e.Message, 6205, e.Level, e.Timestamp)
                 : e)
             .ToList());
