@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services;
 using Ixnezo.Application.rennovia.Common.Data.Helpers;
@@ -63,7 +64,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                 catch (Exception ex)
                 {
                     Logger.LogError(ex, "Failed to ensure database created and migrated");
-                    throw new CodeException(2001, "Failed to ensure database is created and migrated", ex);
+                    throw new CodeException(ErrorCodes.Database.MigrationFailed, "Failed to ensure database is created and migrated", ex);
                 }
             });
         }
@@ -95,7 +96,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
             {
                 if (string.IsNullOrWhiteSpace(newDatabaseLocation))
                 {
-                    throw new CodeException(4002, "New database location");
+                    throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "New database location");
                 }
 
                 Logger.LogInformation("Moving database to new location: {Location}", newDatabaseLocation);
@@ -107,7 +108,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
 
                 if (!File.Exists(currentLocation))
                 {
-                    throw new CodeException(2000, $"Database file not found at: {currentLocation}");
+                    throw new CodeException(ErrorCodes.Database.ConnectionFailed, $"Database file not found at: {currentLocation}");
                 }
 
                 // Ensure destination directory exists
@@ -160,7 +161,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                     // reported as 2004 with the original exception kept as the inner one. The 4002
                     // and 2000 checks and the directory creation sit outside the try, so those
                     // failures do not become 2004.
-                    throw new CodeException(2004, $"Failed to move database", ex);
+                    throw new CodeException(ErrorCodes.Database.MoveFailed, $"Failed to move database", ex);
                 }
             });
         }
@@ -189,7 +190,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                 catch (Exception ex)
                 {
                     Logger.LogError(ex, "Failed to optimize database");
-                    throw new CodeException(2005, "Failed to optimize database", ex);
+                    throw new CodeException(ErrorCodes.Database.OptimizationFailed, "Failed to optimize database", ex);
                 }
             });
         }
@@ -213,7 +214,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
             {
                 if (string.IsNullOrWhiteSpace(backupFilePath))
                 {
-                    throw new CodeException(4002, "Backup file path");
+                    throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Backup file path");
                 }
 
                 Logger.LogInformation("Creating database backup at: {BackupPath}", backupFilePath);
@@ -224,7 +225,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                 // leaves the file system unchanged.
                 if (!File.Exists(currentLocation))
                 {
-                    throw new CodeException(2000, $"Database file not found at: {currentLocation}");
+                    throw new CodeException(ErrorCodes.Database.ConnectionFailed, $"Database file not found at: {currentLocation}");
                 }
 
                 // Ensure backup directory exists
@@ -248,7 +249,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                 catch (Exception ex)
                 {
                     Logger.LogError(ex, "Failed to create database backup at: {BackupPath}", backupFilePath);
-                    throw new CodeException(2002, "Failed to create database backup", ex);
+                    throw new CodeException(ErrorCodes.Database.BackupFailed, "Failed to create database backup", ex);
                 }
             });
         }
@@ -277,7 +278,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
             {
                 if (string.IsNullOrWhiteSpace(backupFilePath))
                 {
-                    throw new CodeException(4002, "Backup file path");
+                    throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Backup file path");
                 }
 
                 Logger.LogInformation("Restoring database from backup: {BackupPath}", backupFilePath);
@@ -288,7 +289,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                 {
                     // Unlike the other codes, this one also passes the backup path to the
                     // exception as an argument array.
-                    throw new CodeException(2006, "Backup file not found at: " + backupFilePath, [backupFilePath]);
+                    throw new CodeException(ErrorCodes.Database.BackupNotFound, "Backup file not found at: " + backupFilePath, [backupFilePath]);
                 }
 
                 var currentLocation = Option.DatabaseFilePath;
@@ -328,7 +329,7 @@ namespace Ixnezo.Application.rennovia.Common.Business.Services
                 catch (Exception ex)
                 {
                     Logger.LogError(ex, "Failed to restore database from: {BackupPath}", backupFilePath);
-                    throw new CodeException(2003, $"Failed to restore database", ex);
+                    throw new CodeException(ErrorCodes.Database.RestoreFailed, $"Failed to restore database", ex);
                 }
             });
         }

@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Data.Entities;
@@ -32,11 +33,11 @@ public class MediaCategoryService : BaseService, IMediaCategoryService
         return Operation(() =>
         {
             // A non-zero id would target an existing row, so new categories must arrive with id 0.
-            if (dto.Id != 0) throw new CodeException(4003, "Id must be 0 for new media categories");
-            if (string.IsNullOrWhiteSpace(dto.Code)) throw new CodeException(4002, "Code");
+            if (dto.Id != 0) throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be 0 for new media categories");
+            if (string.IsNullOrWhiteSpace(dto.Code)) throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Code");
             // The lookup passes true as its second argument, and a match of any kind rejects the
             // new code as a duplicate.
-            if (_repository.GetByCode(dto.Code, true) != null) throw new CodeException(1001, $"MediaCategory with code '{dto.Code}'");
+            if (_repository.GetByCode(dto.Code, true) != null) throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"MediaCategory with code '{dto.Code}'");
             var entity = _repository.New();
             // The mapping fills the entity from the DTO, including Changed; the two assignments
             // after it must follow the mapping or it would overwrite them.
@@ -55,9 +56,9 @@ public class MediaCategoryService : BaseService, IMediaCategoryService
         {
             // Zero or negative ids are rejected before any lookup; 1000 means the id was not
             // found.
-            if (dto.Id <= 0) throw new CodeException(4003, "Id must be > 0 for modify");
+            if (dto.Id <= 0) throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be > 0 for modify");
             var entity = _repository.Get(dto.Id);
-            if (entity == null) throw new CodeException(1000, $"MediaCategory Id={dto.Id}");
+            if (entity == null) throw new CodeException(ErrorCodes.Data.DataNotFound, $"MediaCategory Id={dto.Id}");
             // The DTO is overwritten with the stored sync fields and creation time before mapping,
             // so the mapping copies them back unchanged; a caller cannot alter them through
             // Modify.

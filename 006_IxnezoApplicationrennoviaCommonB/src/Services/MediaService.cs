@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services;
@@ -34,17 +35,17 @@ public class MediaService : BaseService, IMediaService
         return Operation(() =>
         {
             if (string.IsNullOrWhiteSpace(fileName))
-                throw new CodeException(4002, "File name");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "File name");
 
             if (fileStream == null || !fileStream.CanRead)
-                throw new CodeException(4003, "File stream is invalid");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "File stream is invalid");
 
             // Duplicates are checked by the original file name, with transient media included.
             // Since the file is stored under a new Guid name, this check is the only thing that
             // keeps one upload name from being stored twice.
             var existingMedia = _mediaRepository.GetByFileName(fileName, false, true).Any();
             if (existingMedia)
-                throw new CodeException(1001, $"Media with fileName '{fileName}'");
+                throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Media with fileName '{fileName}'");
 
             // Извличане на файлово разширение от оригиналното име
             var fileExtension = Path.GetExtension(fileName);
@@ -217,7 +218,7 @@ public class MediaService : BaseService, IMediaService
             // Проверка дали медията съществува
             var existingMedia = _mediaRepository.Get(mediaId);
             if (existingMedia == null)
-                throw new CodeException(1000, $"Media with ID {mediaId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Media with ID {mediaId}");
 
             // Get full tree of media to delete (recursively)
             var mediaTreeToDelete = new List<IMedia>();
@@ -278,10 +279,10 @@ public class MediaService : BaseService, IMediaService
             Logger.LogInformation("Getting media by fileName: {FileName}, Paging: {Paging}", fileName, paging);
 
             if (string.IsNullOrWhiteSpace(fileName))
-                throw new CodeException(4002, "File name");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "File name");
 
             if (paging == null)
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
 
             // Взимаме IQueryable от репозиторито за оптимизация
             var mediasQuery = _mediaRepository.GetByFileName(fileName, includeRelated, includeTransient);
@@ -304,10 +305,10 @@ public class MediaService : BaseService, IMediaService
                 paging, includeTransient);
 
             if (dtoFilterMedia == null)
-                throw new CodeException(4003, "Filter cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Filter cannot be null");
 
             if (paging == null)
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
 
             // Взимаме IQueryable от репозиторито за оптимизация
             var mediaList = _mediaRepository.GetByFilter(dtoFilterMedia, paging, includeTransient).ToList();
@@ -333,7 +334,7 @@ public class MediaService : BaseService, IMediaService
             Logger.LogInformation("Getting media by ID: {MediaId}, Paging: {Paging}", mediaId, paging);
 
             if (paging == null)
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
 
             var media = _mediaRepository.Get(mediaId);
 
@@ -364,7 +365,7 @@ public class MediaService : BaseService, IMediaService
             Logger.LogInformation("Getting media by IDs: {MediaIds}, Paging: {Paging}", string.Join(", ", mediaIds ?? Enumerable.Empty<long>()), paging);
 
             if (paging == null)
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
 
             // A null or empty id list returns an empty success before the repository is queried.
             // Paging is still required, because it is checked first.
@@ -389,11 +390,11 @@ public class MediaService : BaseService, IMediaService
             Logger.LogInformation("Modifying media with ID: {MediaId}", dtoMedia?.Id);
 
             if (dtoMedia == null)
-                throw new CodeException(4003, "Media DTO cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Media DTO cannot be null");
 
             var existingMedia = _mediaRepository.Get(dtoMedia.Id);
             if (existingMedia == null)
-                throw new CodeException(1000, $"Media with ID {dtoMedia.Id}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Media with ID {dtoMedia.Id}");
 
             // Mapping на DTO към съществуващия обект - запазва се същият екземпляр
             Mapper.Map(dtoMedia, existingMedia);
@@ -423,7 +424,7 @@ public class MediaService : BaseService, IMediaService
                 return ValuesResult<MediaThumbnailInfoDto>.Success(Enumerable.Empty<MediaThumbnailInfoDto>());
 
             if (paging == null)
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
 
             // Cache the media repository path
             var mediaRepositoryPath = Option.MediaRepositoryPath ?? string.Empty;
@@ -497,12 +498,12 @@ public class MediaService : BaseService, IMediaService
                 mediaIds?.Count() ?? 0, mediaCategoryId);
 
             if (mediaIds == null || !mediaIds.Any())
-                throw new CodeException(4003, "Media IDs collection cannot be null or empty");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Media IDs collection cannot be null or empty");
 
             // Проверка дали категорията съществува
             var category = _mediaCategoryRepository.Get(mediaCategoryId);
             if (category == null)
-                throw new CodeException(1000, $"MediaCategory with ID {mediaCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"MediaCategory with ID {mediaCategoryId}");
 
             var assignedMedias = new List<MediaDto>();
             var errors = new List<IError>();

@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,19 +35,19 @@ public class OrderService : BaseService, IOrderService
             // Validation
             if (dtoOrder.Id != 0)
             {
-                throw new CodeException(4003, "Id must be 0 for new orders");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be 0 for new orders");
             }
 
             if (string.IsNullOrWhiteSpace(dtoOrder.OrderNumber))
             {
-                throw new CodeException(4002, "OrderNumber");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "OrderNumber");
             }
 
             // Business logic: OrderNumber must be unique
             var existingOrder = _orderRepository.GetByOrderNumber(dtoOrder.OrderNumber!);
             if (existingOrder != null)
             {
-                throw new CodeException(1001, $"Order with OrderNumber '{dtoOrder.OrderNumber}'");
+                throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Order with OrderNumber '{dtoOrder.OrderNumber}'");
             }
 
             // Map DTO to Entity
@@ -77,14 +78,14 @@ public class OrderService : BaseService, IOrderService
             // Validation
             if (dtoOrder.Id <= 0)
             {
-                throw new CodeException(4003, "Id must be filled for order updates");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be filled for order updates");
             }
 
             // Load existing order
             var existingOrder = _orderRepository.Get(dtoOrder.Id);
             if (existingOrder == null)
             {
-                throw new CodeException(1000, $"Order with ID {dtoOrder.Id}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Order with ID {dtoOrder.Id}");
             }
 
             // Preserve read-only fields
@@ -181,25 +182,25 @@ public class OrderService : BaseService, IOrderService
             // Validation
             if (dtoOrderItem.Id != 0)
             {
-                throw new CodeException(4003, "Id must be 0 for new order items");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be 0 for new order items");
             }
 
             // A null OrderId and a non-positive OrderId are both reported as missing data.
             if (dtoOrderItem.OrderId == null || dtoOrderItem.OrderId <= 0)
             {
-                throw new CodeException(4002, "OrderId");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "OrderId");
             }
 
             if (dtoOrderItem.ThumbMediaId <= 0)
             {
-                throw new CodeException(4002, "ThumbMediaId");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "ThumbMediaId");
             }
 
             // Verify Order exists
             var order = _orderRepository.Get(dtoOrderItem.OrderId.Value);
             if (order == null)
             {
-                throw new CodeException(1000, $"Order with ID {dtoOrderItem.OrderId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Order with ID {dtoOrderItem.OrderId}");
             }
 
             // Map DTO to Entity
@@ -227,14 +228,14 @@ public class OrderService : BaseService, IOrderService
             // Validation
             if (dtoOrderItem.Id <= 0)
             {
-                throw new CodeException(4003, "Id must be filled for order item updates");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be filled for order item updates");
             }
 
             // Load existing order item
             var existingOrderItem = _orderItemRepository.Get(dtoOrderItem.Id);
             if (existingOrderItem == null)
             {
-                throw new CodeException(1000, $"Order item with ID {dtoOrderItem.Id}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Order item with ID {dtoOrderItem.Id}");
             }
 
             // Preserve read-only fields
@@ -260,7 +261,7 @@ public class OrderService : BaseService, IOrderService
                 return ValueResult<OrderDto>.Success(Mapper.Map<OrderDto>(updatedOrder));
             }
 
-            throw new CodeException(1000, "Order item has no associated OrderId");
+            throw new CodeException(ErrorCodes.Data.DataNotFound, "Order item has no associated OrderId");
         }, nameof(ModifyOrderItem));
     }
 
@@ -329,7 +330,7 @@ public class OrderService : BaseService, IOrderService
             // Validation
             if (string.IsNullOrEmpty(dtoOrder.ExtRef))
             {
-                throw new CodeException(4002, "ExtRef");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "ExtRef");
             }
 
             // Find existing order by ExtRef

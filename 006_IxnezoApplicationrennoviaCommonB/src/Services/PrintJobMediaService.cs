@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,12 +38,12 @@ public class PrintJobMediaService : BaseService, IPrintJobMediaService
     {
         return Operation(() =>
         {
-            if (dto.PrintJobId <= 0) throw new CodeException(4002, "PrintJobId");
-            if (dto.MediaId <= 0) throw new CodeException(4002, "MediaId");
+            if (dto.PrintJobId <= 0) throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "PrintJobId");
+            if (dto.MediaId <= 0) throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "MediaId");
             // As with profiles, the existence check and the insert are not atomic.
             if (_repository.Get(dto.PrintJobId, dto.MediaId) != null)
             {
-                throw new CodeException(1001, $"PrintJobMedia ({dto.PrintJobId}, {dto.MediaId})");
+                throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"PrintJobMedia ({dto.PrintJobId}, {dto.MediaId})");
             }
             var entity = _repository.New();
             Mapper.Map(dto, (Data.Entities.PrintJobMedia)entity);
@@ -62,7 +63,7 @@ public class PrintJobMediaService : BaseService, IPrintJobMediaService
             var entity = _repository.Get(dto.PrintJobId, dto.MediaId);
             if (entity == null)
             {
-                throw new CodeException(1000, $"PrintJobMedia ({dto.PrintJobId}, {dto.MediaId})");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"PrintJobMedia ({dto.PrintJobId}, {dto.MediaId})");
             }
             Mapper.Map(dto, (Data.Entities.PrintJobMedia)entity);
             _repository.Update(entity);

@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Microsoft.Extensions.Logging;
 using AutoMapper;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services;
@@ -29,7 +30,7 @@ public class PrintJobService : BaseService, IPrintJobService
   {
     // A new job must arrive with Id 0; any other value is rejected as a business failure.
     if (dto.Id != 0)
-      throw new CodeException(4003, "Id must be 0 for new print jobs");
+      throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be 0 for new print jobs");
 
     IPrintJob entity = _repository.New();
     Mapper.Map<PrintJobDto, PrintJob>(dto, (PrintJob)entity);
@@ -48,11 +49,11 @@ public class PrintJobService : BaseService, IPrintJobService
   public IValueResult<PrintJobDto> Modify(PrintJobDto dto) => Operation(() =>
   {
     if (dto.Id <= 0)
-      throw new CodeException(4003, "Id must be > 0 for modify");
+      throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be > 0 for modify");
 
     IPrintJob? entity = _repository.Get(dto.Id);
     if (entity == null)
-      throw new CodeException(1000, $"PrintJob Id={dto.Id}");
+      throw new CodeException(ErrorCodes.Data.DataNotFound, $"PrintJob Id={dto.Id}");
 
     // Carry the stored creation time onto the incoming data before mapping, so the map cannot
     // overwrite the stored Created with whatever the caller sent.

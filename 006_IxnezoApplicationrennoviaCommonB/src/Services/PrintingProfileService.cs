@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using System;
 using System.Collections.Generic;
 using AutoMapper;
@@ -38,19 +39,19 @@ public class PrintingProfileService : BaseService, IPrintingProfileService
         {
             if (dto.Id != 0)
             {
-                throw new CodeException(4003, "Id must be 0 for new profiles");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be 0 for new profiles");
             }
 
             if (string.IsNullOrWhiteSpace(dto.Name))
             {
-                throw new CodeException(4002, "Name");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Name");
             }
 
             // The name check and the insert are separate calls, so two concurrent creates with the
             // same name can both pass this check.
             if (_repository.GetByName(dto.Name) != null)
             {
-                throw new CodeException(1001, "PrintingProfile '" + dto.Name + "'");
+                throw new CodeException(ErrorCodes.Data.DataAlreadyExists, "PrintingProfile '" + dto.Name + "'");
             }
 
             var entity = _repository.New();
@@ -74,13 +75,13 @@ public class PrintingProfileService : BaseService, IPrintingProfileService
         {
             if (dto.Id <= 0)
             {
-                throw new CodeException(4003, "Id must be > 0 for modify");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Id must be > 0 for modify");
             }
 
             var entity = _repository.Get(dto.Id);
             if (entity == null)
             {
-                throw new CodeException(1000, $"PrintingProfile Id={dto.Id}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"PrintingProfile Id={dto.Id}");
             }
 
             // Created is copied into the DTO before mapping, so the map writes back the stored
@@ -138,7 +139,7 @@ public class PrintingProfileService : BaseService, IPrintingProfileService
             var entity = _repository.GetDefault();
             if (entity == null)
             {
-                throw new CodeException(1000, "No default printing profile configured");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, "No default printing profile configured");
             }
             return ValueResult<PrintingProfileDto>.Success(Mapper.Map<PrintingProfileDto>(entity));
         }, nameof(GetDefault));

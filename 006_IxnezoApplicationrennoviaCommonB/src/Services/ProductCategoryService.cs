@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -57,17 +58,17 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             // Validate input parameters
             if (string.IsNullOrWhiteSpace(name))
             {
-                throw new CodeException(4002, "Category Name");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Category Name");
             }
             if (string.IsNullOrWhiteSpace(code))
             {
-                throw new CodeException(4002, "Category Code");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Category Code");
             }
 
             // Check if category with same code already exists
             if(_productCategoryRepository.GetByCode(code) != null)
             {
-                throw new CodeException(1001, "Product category with code '" + code + "'");
+                throw new CodeException(ErrorCodes.Data.DataAlreadyExists, "Product category with code '" + code + "'");
             }
 
             // Create product category
@@ -98,19 +99,19 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             // Validate parameters
             if (dtoProductCategory == null)
             {
-                throw new CodeException(4003, "Product category DTO cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Product category DTO cannot be null");
             }
 
             var existingCategory = _productCategoryRepository.Get(dtoProductCategory.Id);
             if (existingCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {dtoProductCategory.Id}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {dtoProductCategory.Id}");
             }
 
             // Check if code is being changed and if new code already exists
             if (existingCategory.Code != dtoProductCategory.Code && _productCategoryRepository.GetByCode(dtoProductCategory.Code) != null)
             {
-                throw new CodeException(1001, "Product category with code '" + dtoProductCategory.Code + "'");
+                throw new CodeException(ErrorCodes.Data.DataAlreadyExists, "Product category with code '" + dtoProductCategory.Code + "'");
             }
 
             // This copies the DTO onto the tracked entity and overwrites the mapped fields with
@@ -139,14 +140,14 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var productCategory = _productCategoryRepository.Get(productCategoryId);
             if (productCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {productCategoryId}");
             }
 
             // Check if category is used in any product tree
             var isUsedInTree = _productTreeRepository.GetByCategory(productCategoryId);
             if (isUsedInTree != null)
             {
-                throw new CodeException(1002, $"Product category with ID {productCategoryId} is used in product tree structure");
+                throw new CodeException(ErrorCodes.Data.DataInUse, $"Product category with ID {productCategoryId} is used in product tree structure");
             }
 
             // The result is mapped before the delete, so it still shows the removed category.
@@ -168,7 +169,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             // Paging is required even though at most one row is returned.
             if (paging == null)
             {
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
             }
 
             var productCategory = _productCategoryRepository.Get(productCategoryId);
@@ -205,7 +206,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var productCategory = _productCategoryRepository.Get(productCategoryId);
             if (productCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {productCategoryId}");
             }
 
             var categoryProperties = _productCategoryPropertyRepository.GetByCategory(productCategoryId);
@@ -237,17 +238,17 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var productCategory = _productCategoryRepository.Get(productCategoryId);
             if (productCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {productCategoryId}");
             }
 
             var globalProperty = _globalPropertyRepository.Get(globalPropertyId);
             if (globalProperty == null)
             {
-                throw new CodeException(1000, $"Global property with ID {globalPropertyId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Global property with ID {globalPropertyId}");
             }
             else if (globalProperty.ParentPropertyId != null)
             {
-                throw new CodeException(4001, $"Global property with ID {globalPropertyId} is a child property and cannot be assigned directly");
+                throw new CodeException(ErrorCodes.Validation.InvalidParentReference, $"Global property with ID {globalPropertyId} is a child property and cannot be assigned directly");
             }
 
             // Whether the property has children decides the mode. A property with children is
@@ -296,7 +297,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 // for success.
                 if (addedChildrenCount == 0)
                 {
-                    throw new CodeException(1001, $"All child properties of root property {globalPropertyId} are already assigned to category {productCategoryId}");
+                    throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"All child properties of root property {globalPropertyId} are already assigned to category {productCategoryId}");
                 }
                 
                 Logger.LogInformation("Added {Count} child properties to category {CategoryId}", addedChildrenCount, productCategoryId);
@@ -310,7 +311,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 var existingCategoryProperty = _productCategoryPropertyRepository.Get(globalPropertyId, productCategoryId);
                 if (existingCategoryProperty != null)
                 {
-                    throw new CodeException(1001, $"Property {globalPropertyId} is already assigned to category {productCategoryId}");
+                    throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Property {globalPropertyId} is already assigned to category {productCategoryId}");
                 }
 
                 var categoryProperty = _productCategoryPropertyRepository.New();
@@ -340,17 +341,17 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var productCategory = _productCategoryRepository.Get(productCategoryId);
             if (productCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {productCategoryId}");
             }
 
             var globalProperty = _globalPropertyRepository.Get(globalPropertyId);
             if (globalProperty == null)
             {
-                throw new CodeException(1000, $"Global property with ID {globalPropertyId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Global property with ID {globalPropertyId}");
             }
             else if (globalProperty.ParentPropertyId != null)
             {
-                throw new CodeException(4001, $"Global property with ID {globalPropertyId} is a child property and cannot be modified directly");
+                throw new CodeException(ErrorCodes.Validation.InvalidParentReference, $"Global property with ID {globalPropertyId} is a child property and cannot be modified directly");
             }
 
             var childrenOfProperty = _globalPropertyRepository.GetChildren(globalPropertyId).ToList();
@@ -388,7 +389,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 // This fails only when none of the children are assigned to the category.
                 if (modifiedChildrenCount == 0)
                 {
-                    throw new CodeException(1000, $"No child properties of root property {globalPropertyId} are assigned to category {productCategoryId}");
+                    throw new CodeException(ErrorCodes.Data.DataNotFound, $"No child properties of root property {globalPropertyId} are assigned to category {productCategoryId}");
                 }
                     
                 Logger.LogInformation("Modified {Count} child properties for category {CategoryId}", modifiedChildrenCount, productCategoryId);
@@ -401,7 +402,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 var categoryProperty = _productCategoryPropertyRepository.Get(globalPropertyId, productCategoryId);
                 if (categoryProperty == null)
                 {
-                    throw new CodeException(1000, $"Property {globalPropertyId} is not assigned to category {productCategoryId}");
+                    throw new CodeException(ErrorCodes.Data.DataNotFound, $"Property {globalPropertyId} is not assigned to category {productCategoryId}");
                 }
 
                 categoryProperty.Price = price ?? 0;
@@ -426,17 +427,17 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var productCategory = _productCategoryRepository.Get(productCategoryId);
             if (productCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {productCategoryId}");
             }
 
             var globalProperty = _globalPropertyRepository.Get(globalPropertyId);
             if (globalProperty == null)
             {
-                throw new CodeException(1000, $"Global property with ID {globalPropertyId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Global property with ID {globalPropertyId}");
             }
             else if(globalProperty.ParentPropertyId != null)
             {
-                throw new CodeException(4001, $"Global property with ID {globalPropertyId} is a child property and cannot be removed directly");
+                throw new CodeException(ErrorCodes.Validation.InvalidParentReference, $"Global property with ID {globalPropertyId} is a child property and cannot be removed directly");
             }
 
             var childrenOfProperty = _globalPropertyRepository.GetChildren(globalPropertyId).ToList();
@@ -474,7 +475,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 // without error.
                 if (removedChildProperties.Count == 0)
                 {
-                    throw new CodeException(1000, $"No child properties of root property {globalPropertyId} are assigned to category {productCategoryId}");
+                    throw new CodeException(ErrorCodes.Data.DataNotFound, $"No child properties of root property {globalPropertyId} are assigned to category {productCategoryId}");
                 }
                 
                 Logger.LogInformation("Removed {Count} child properties from category {CategoryId}", removedChildProperties.Count, productCategoryId);
@@ -487,7 +488,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 var categoryProperty = _productCategoryPropertyRepository.Get(globalPropertyId, productCategoryId);
                 if (categoryProperty == null)
                 {
-                    throw new CodeException(1000, $"Property {globalPropertyId} is not assigned to category {productCategoryId}");
+                    throw new CodeException(ErrorCodes.Data.DataNotFound, $"Property {globalPropertyId} is not assigned to category {productCategoryId}");
                 }
 
                 // The mapping happens before the Delete, while the row can still be read.
@@ -513,7 +514,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
 
             if (paging == null)
             {
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
             }
 
             // Null or empty ids give an empty success, and the repository is not queried.
@@ -540,7 +541,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
 
             if (paging == null)
             {
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
             }
 
             // Null or empty trees give an empty success, not an error.
@@ -578,7 +579,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 var parentNode = _productTreeRepository.Get(productTreeId.Value);
                 if (parentNode == null)
                 {
-                    throw new CodeException(1000, $"Product tree node with ID {productTreeId.Value}");
+                    throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product tree node with ID {productTreeId.Value}");
                 }
 
                 if (isRecursive)
@@ -632,7 +633,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             // Unlike the lookups, an empty id list is an error here.
             if (productCategoryIds == null || !productCategoryIds.Any())
             {
-                throw new CodeException(4003, "Product category IDs cannot be empty");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Product category IDs cannot be empty");
             }
 
             // Validate that parent tree node exists (if specified)
@@ -641,7 +642,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 var parentNode = _productTreeRepository.Get(productTreeId.Value);
                 if (parentNode == null)
                 {
-                    throw new CodeException(1000, $"Product tree node with ID {productTreeId.Value}");
+                    throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product tree node with ID {productTreeId.Value}");
                 }
             }
 
@@ -654,14 +655,14 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 var category = _productCategoryRepository.Get(categoryId);
                 if (category == null)
                 {
-                    throw new CodeException(1000, $"Product category with ID {categoryId}");
+                    throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {categoryId}");
                 }
 
                 // Check if this category is already used in another tree node
                 var existingTreeNode = _productTreeRepository.GetByCategory(categoryId);
                 if (existingTreeNode != null)
                 {
-                    throw new CodeException(1001, $"Product category with ID {categoryId} is already assigned to tree node {existingTreeNode.Id}");
+                    throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Product category with ID {categoryId} is already assigned to tree node {existingTreeNode.Id}");
                 }
 
                 // Create tree node
@@ -695,7 +696,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
 
             if (productCategoryIds == null || !productCategoryIds.Any())
             {
-                throw new CodeException(4003, "Product category IDs cannot be empty");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Product category IDs cannot be empty");
             }
 
             var removedNodes = new List<IProductTree>();
@@ -716,7 +717,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 // Validate that the node belongs to the specified parent (if specified)
                 if (productTreeId.HasValue && treeNode.ParentProductTreeId != productTreeId.Value)
                 {
-                    throw new CodeException(4001, $"Product category {categoryId} is not a child of tree node {productTreeId.Value}");
+                    throw new CodeException(ErrorCodes.Validation.InvalidParentReference, $"Product category {categoryId} is not a child of tree node {productTreeId.Value}");
                 }
 
                 // Check if node has children
@@ -725,7 +726,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
                 // whole subtrees.
                 if (children.Any())
                 {
-                    throw new CodeException(1002, $"Tree node {treeNode.Id} has child nodes and cannot be removed");
+                    throw new CodeException(ErrorCodes.Data.DataInUse, $"Tree node {treeNode.Id} has child nodes and cannot be removed");
                 }
 
                 // Remove tree node
@@ -756,7 +757,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             // for missing nodes.
             if (existingNode == null)
             {
-                throw new CodeException(1000, $"Product tree node with ID {productTreeId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product tree node with ID {productTreeId}");
             }
 
             // Get all nodes to be deleted (including children recursively)
@@ -841,27 +842,27 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var existingCategory = _productCategoryRepository.Get(productCategoryId);
             if (existingCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {productCategoryId}");
             }
 
             // Validate that product exists
             var existingProduct = _productRepository.Get(productId);
             if (existingProduct == null)
             {
-                throw new CodeException(1000, $"Product with ID {productId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product with ID {productId}");
             }
 
             // Validate amount
             if (amount <= 0)
             {
-                throw new CodeException(4003, "Amount must be greater than zero");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Amount must be greater than zero");
             }
 
             // Check if product is already mandatory for this category
             var existingMandatoryProduct = _mandatoryProductRepository.Get(productCategoryId, productId);
             if (existingMandatoryProduct != null)
             {
-                throw new CodeException(1001, $"Product {productId} is already mandatory for category {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Product {productId} is already mandatory for category {productCategoryId}");
             }
 
             // Create new mandatory product
@@ -877,7 +878,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var updatedCategory = _productCategoryRepository.Get(productCategoryId);
             if (updatedCategory == null)
             {
-                throw new CodeException(1000, $"Failed to retrieve updated product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Failed to retrieve updated product category with ID {productCategoryId}");
             }
 
             var mandatoryProducts = _mandatoryProductRepository.GetByCategory(productCategoryId);
@@ -902,14 +903,14 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var existingCategory = _productCategoryRepository.Get(productCategoryId);
             if (existingCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {productCategoryId}");
             }
 
             // Check if mandatory product exists
             var existingMandatoryProduct = _mandatoryProductRepository.Get(productCategoryId, productId);
             if (existingMandatoryProduct == null)
             {
-                throw new CodeException(1000, $"Product {productId} is not mandatory for category {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product {productId} is not mandatory for category {productCategoryId}");
             }
 
             // Remove the mandatory product
@@ -919,7 +920,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var updatedCategory = _productCategoryRepository.Get(productCategoryId);
             if (updatedCategory == null)
             {
-                throw new CodeException(1000, $"Failed to retrieve updated product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Failed to retrieve updated product category with ID {productCategoryId}");
             }
 
             var mandatoryProducts = _mandatoryProductRepository.GetByCategory(productCategoryId);
@@ -945,34 +946,34 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             // Validate parameters
             if (dtoMandatoryProduct == null)
             {
-                throw new CodeException(4003, "MandatoryProductDto cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "MandatoryProductDto cannot be null");
             }
 
             // Validate that product category exists
             var existingCategory = _productCategoryRepository.Get(dtoMandatoryProduct.ProductCategoryId);
             if (existingCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {dtoMandatoryProduct.ProductCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {dtoMandatoryProduct.ProductCategoryId}");
             }
 
             // Validate that product exists
             var existingProduct = _productRepository.Get(dtoMandatoryProduct.ProductId);
             if (existingProduct == null)
             {
-                throw new CodeException(1000, $"Product with ID {dtoMandatoryProduct.ProductId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product with ID {dtoMandatoryProduct.ProductId}");
             }
 
             // Validate amount
             if (dtoMandatoryProduct.Amount <= 0)
             {
-                throw new CodeException(4003, "Amount must be greater than zero");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Amount must be greater than zero");
             }
 
             // Check if mandatory product exists
             var existingMandatoryProduct = _mandatoryProductRepository.Get(dtoMandatoryProduct.ProductCategoryId, dtoMandatoryProduct.ProductId);
             if (existingMandatoryProduct == null)
             {
-                throw new CodeException(1000, $"Product {dtoMandatoryProduct.ProductId} is not mandatory for category {dtoMandatoryProduct.ProductCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product {dtoMandatoryProduct.ProductId} is not mandatory for category {dtoMandatoryProduct.ProductCategoryId}");
             }
 
             // Update the mandatory product
@@ -985,7 +986,7 @@ public class ProductCategoryService : BaseService, IProductCategoryService
             var updatedMandatoryProduct = _mandatoryProductRepository.Get(dtoMandatoryProduct.ProductCategoryId, dtoMandatoryProduct.ProductId);
             if (updatedMandatoryProduct == null)
             {
-                throw new CodeException(1000, $"Failed to retrieve updated mandatory product {dtoMandatoryProduct.ProductId} for category {dtoMandatoryProduct.ProductCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Failed to retrieve updated mandatory product {dtoMandatoryProduct.ProductId} for category {dtoMandatoryProduct.ProductCategoryId}");
             }
 
             var dtoModifiedProduct = Mapper.Map<MandatoryProductDto>(updatedMandatoryProduct);

@@ -1,4 +1,5 @@
 #nullable enable
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using AutoMapper;
 using Microsoft.Extensions.Logging;
 using Ixnezo.Application.rennovia.Common.Business.Helpers.Generators;
@@ -70,29 +71,29 @@ public class ProductService : BaseService, IProductService
 
             if (dtoProduct == null)
             {
-                throw new CodeException(4003, "Product DTO cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Product DTO cannot be null");
             }
 
             // Ids are store-assigned, so a non-default Id means the caller is trying to create a
             // row that already exists or reuse an identity.
             if (dtoProduct.Id != default(long))
             {
-                throw new CodeException(4003, "Product Id must be default for new products");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Product Id must be default for new products");
             }
 
             if (string.IsNullOrWhiteSpace(dtoProduct.Name))
             {
-                throw new CodeException(4002, "Product Name");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Product Name");
             }
 
             if (string.IsNullOrWhiteSpace(dtoProduct.Code))
             {
-                throw new CodeException(4002, "Product Code");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Product Code");
             }
 
             if (dtoProduct.ThumbMediaId == 0)
             {
-                throw new CodeException(4002, "ThumbMediaId");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "ThumbMediaId");
             }
 
             // SKU is optional here. A blank SKU skips the uniqueness check, and only a non-blank
@@ -102,7 +103,7 @@ public class ProductService : BaseService, IProductService
                 var existingBySKU = _productRepository.GetBySKU(dtoProduct.SKU, false);
                 if (existingBySKU != null)
                 {
-                    throw new CodeException(1001, $"Product with SKU '{dtoProduct.SKU}'");
+                    throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Product with SKU '{dtoProduct.SKU}'");
                 }
             }
 
@@ -110,7 +111,7 @@ public class ProductService : BaseService, IProductService
             var existingByCode = _productRepository.GetByCode(dtoProduct.Code, false);
             if (existingByCode != null)
             {
-                throw new CodeException(1001, $"Product with code '{dtoProduct.Code}'");
+                throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Product with code '{dtoProduct.Code}'");
             }
 
             // This is the same instance as the incoming DTO, not a copy, so setting the price
@@ -171,7 +172,7 @@ public class ProductService : BaseService, IProductService
             var productCategory = _productCategoryRepository.Get(productCategoryId);
             if (productCategory == null)
             {
-                throw new CodeException(1000, $"Product category with ID {productCategoryId}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product category with ID {productCategoryId}");
             }
 
             var createdProducts = new List<IProduct>();
@@ -182,7 +183,7 @@ public class ProductService : BaseService, IProductService
                 var globalProperty = _globalPropertyRepository.Get(globalPropertyId.Value);
                 if (globalProperty == null)
                 {
-                    throw new CodeException(1000, $"Global property with ID {globalPropertyId.Value}");
+                    throw new CodeException(ErrorCodes.Data.DataNotFound, $"Global property with ID {globalPropertyId.Value}");
                 }
 
                 // When the property has children, only the children linked to this category become
@@ -275,23 +276,23 @@ public class ProductService : BaseService, IProductService
 
             if (dtoProduct == null)
             {
-                throw new CodeException(4003, "Product DTO cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Product DTO cannot be null");
             }
 
             var existingProduct = _productRepository.Get(dtoProduct.Id);
             if (existingProduct == null)
             {
-                throw new CodeException(1000, $"Product with ID {dtoProduct.Id}");
+                throw new CodeException(ErrorCodes.Data.DataNotFound, $"Product with ID {dtoProduct.Id}");
             }
 
             if (string.IsNullOrWhiteSpace(dtoProduct.Name))
             {
-                throw new CodeException(4002, "Product Name");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Product Name");
             }
 
             if (string.IsNullOrWhiteSpace(dtoProduct.Code))
             {
-                throw new CodeException(4002, "Product Code");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Product Code");
             }
 
             // Uniqueness is re-checked only when the value actually changes, so saving an
@@ -301,7 +302,7 @@ public class ProductService : BaseService, IProductService
                 var existingByCode = _productRepository.GetByCode(dtoProduct.Code, false);
                 if (existingByCode != null && existingByCode.Id != dtoProduct.Id)
                 {
-                    throw new CodeException(1001, $"Product with code '{dtoProduct.Code}'");
+                    throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Product with code '{dtoProduct.Code}'");
                 }
             }
 
@@ -312,7 +313,7 @@ public class ProductService : BaseService, IProductService
                 var existingBySKU = _productRepository.GetBySKU(dtoProduct.SKU, false);
                 if (existingBySKU != null && existingBySKU.Id != dtoProduct.Id)
                     {
-                        throw new CodeException(1001, $"Product with SKU '{dtoProduct.SKU}'");
+                        throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Product with SKU '{dtoProduct.SKU}'");
                     }
             }
 
@@ -404,7 +405,7 @@ public class ProductService : BaseService, IProductService
 
             if (paging == null)
             {
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
             }
 
             // Paging is validated before the empty-id shortcut, so a null paging fails even when
@@ -435,12 +436,12 @@ public class ProductService : BaseService, IProductService
 
             if (dtoFilterProduct == null)
             {
-                throw new CodeException(4003, "Filter cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Filter cannot be null");
             }
 
             if (paging == null)
             {
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
             }
 
             // Paging is applied by the repository when the query is created, and the filters are

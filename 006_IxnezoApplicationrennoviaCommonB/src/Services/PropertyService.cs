@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using AutoMapper;
 using Ixnezo.Application.rennovia.Common.Business.Itfc.Services;
 using Ixnezo.Application.rennovia.Common.Data.Itfc.Dtos.Entities;
@@ -57,19 +58,19 @@ public class PropertyService : BaseService, IPropertyService
 
             if (string.IsNullOrWhiteSpace(name))
             {
-                throw new CodeException(4002, "Property Name");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Property Name");
             }
 
             if (string.IsNullOrWhiteSpace(code))
             {
-                throw new CodeException(4002, "Property Code");
+                throw new CodeException(ErrorCodes.Validation.RequiredFieldMissing, "Property Code");
             }
 
             // Check if property with same code already exists
             var existingProperty = _globalPropertyRepository.GetByCode(code, false);
             if (existingProperty != null)
             {
-                throw new CodeException(1001, $"Global property with code '{code}'");
+                throw new CodeException(ErrorCodes.Data.DataAlreadyExists, $"Global property with code '{code}'");
             }
 
             // Validate parent exists if specified
@@ -78,7 +79,7 @@ public class PropertyService : BaseService, IPropertyService
                 var parentProperty = _globalPropertyRepository.Get(parentGlobalPropertyId.Value);
                 if (parentProperty == null)
                 {
-                    throw new CodeException(1000,
+                    throw new CodeException(ErrorCodes.Data.DataNotFound,
                         $"Parent global property with ID {parentGlobalPropertyId.Value}");
                 }
             }
@@ -86,7 +87,7 @@ public class PropertyService : BaseService, IPropertyService
             // Validate tree depth (max 1 level: root -> child only, no grandchildren)
             if (!_globalPropertyRepository.ValidateTreeDepth(parentGlobalPropertyId))
             {
-                throw new CodeException(4000, "1 (parent and children only, no grandchildren allowed)");
+                throw new CodeException(ErrorCodes.Validation.TreeDepthExceeded, "1 (parent and children only, no grandchildren allowed)");
             }
 
             var newProperty = _globalPropertyRepository.New();
@@ -120,13 +121,13 @@ public class PropertyService : BaseService, IPropertyService
 
             if (dtoProperty == null)
             {
-                throw new CodeException(4003, "Property DTO cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Property DTO cannot be null");
             }
 
             var entity = _globalPropertyRepository.Get(dtoProperty.Id);
             if (entity == null)
             {
-                throw new CodeException(1000,
+                throw new CodeException(ErrorCodes.Data.DataNotFound,
                     $"Global property with ID {dtoProperty.Id}");
             }
 
@@ -136,7 +137,7 @@ public class PropertyService : BaseService, IPropertyService
                 var existingProperty = _globalPropertyRepository.GetByCode(dtoProperty.Code, false);
                 if (existingProperty != null)
                 {
-                    throw new CodeException(1001,
+                    throw new CodeException(ErrorCodes.Data.DataAlreadyExists,
                         $"Global property with code '{dtoProperty.Code}'");
                 }
             }
@@ -147,14 +148,14 @@ public class PropertyService : BaseService, IPropertyService
                 var parentProperty = _globalPropertyRepository.Get(dtoProperty.ParentPropertyId.Value);
                 if (parentProperty == null)
                 {
-                    throw new CodeException(1000,
+                    throw new CodeException(ErrorCodes.Data.DataNotFound,
                         $"Parent global property with ID {dtoProperty.ParentPropertyId.Value}");
                 }
 
                 // Check circular reference
                 if (dtoProperty.ParentPropertyId.Value == dtoProperty.Id)
                 {
-                    throw new CodeException(4001, "Property cannot be its own parent");
+                    throw new CodeException(ErrorCodes.Validation.InvalidParentReference, "Property cannot be its own parent");
                 }
             }
 
@@ -163,7 +164,7 @@ public class PropertyService : BaseService, IPropertyService
             {
                 if (!_globalPropertyRepository.ValidateTreeDepth(dtoProperty.ParentPropertyId))
                 {
-                    throw new CodeException(4000, "1 (parent and children only, no grandchildren allowed)");
+                    throw new CodeException(ErrorCodes.Validation.TreeDepthExceeded, "1 (parent and children only, no grandchildren allowed)");
                 }
 
                 // Also check if the current property has children and would become depth > 1
@@ -175,7 +176,7 @@ public class PropertyService : BaseService, IPropertyService
                     var children = _globalPropertyRepository.GetChildren(dtoProperty.Id, false);
                     if (children.Any())
                     {
-                        throw new CodeException(4001,
+                        throw new CodeException(ErrorCodes.Validation.InvalidParentReference,
                             "Cannot set parent for a property that has children (would exceed max tree depth of 1)");
                     }
                 }
@@ -211,7 +212,7 @@ public class PropertyService : BaseService, IPropertyService
             var property = _globalPropertyRepository.Get(globalPropertyId);
             if (property == null)
             {
-                throw new CodeException(1000,
+                throw new CodeException(ErrorCodes.Data.DataNotFound,
                     $"Global property with ID {globalPropertyId}");
             }
 
@@ -261,7 +262,7 @@ public class PropertyService : BaseService, IPropertyService
             // Paging is required even though at most one item can be returned.
             if (paging == null)
             {
-                throw new CodeException(4003, "Paging cannot be null");
+                throw new CodeException(ErrorCodes.Validation.InvalidArgument, "Paging cannot be null");
             }
 
             var entity = _globalPropertyRepository.Get(globalPropertyId);

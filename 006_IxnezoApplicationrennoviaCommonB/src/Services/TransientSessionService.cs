@@ -1,3 +1,4 @@
+using Ixnezo.Application.rennovia.Common.Data.Itfc;
 using Microsoft.Extensions.Logging;
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
@@ -62,7 +63,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
             {
                 Logger.LogError(ex, "Failed to start transient session");
                 // Code 3000 is shared with the failure in CreateTransientState.
-                throw new CodeException(3000, "Failed to start transient session", ex);
+                throw new CodeException(ErrorCodes.TransientSession.StartFailed, "Failed to start transient session", ex);
             }
         }, nameof(Start));
     }
@@ -78,12 +79,12 @@ public class TransientSessionService : BaseService, ITransientSessionService
                 var session = _context.SyncSessions.FirstOrDefault(s => s.Id == sessionId);
                 if (session == null)
                 {
-                    throw new CodeException(3001, $"Transient session {sessionId} not found", sessionId.ToString());
+                    throw new CodeException(ErrorCodes.TransientSession.SessionNotFound, $"Transient session {sessionId} not found", sessionId.ToString());
                 }
 
                 if (session.SyncType != SyncType.Transient)
                 {
-                    throw new CodeException(3005, $"Session {sessionId} is not a transient type", sessionId.ToString());
+                    throw new CodeException(ErrorCodes.TransientSession.InvalidSessionType, $"Session {sessionId} is not a transient type", sessionId.ToString());
                 }
 
                 // The ids are pulled into a list so that the entity queries can match rows with
@@ -127,7 +128,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
             catch (Exception ex)
             {
                 Logger.LogError(ex, $"Failed to commit transient session: {sessionId}");
-                throw new CodeException(3002, $"Failed to commit transient session {sessionId}", ex);
+                throw new CodeException(ErrorCodes.TransientSession.CommitFailed, $"Failed to commit transient session {sessionId}", ex);
             }
         }, nameof(Commit));
     }
@@ -143,12 +144,12 @@ public class TransientSessionService : BaseService, ITransientSessionService
                 var session = _context.SyncSessions.FirstOrDefault(s => s.Id == sessionId);
                 if (session == null)
                 {
-                    throw new CodeException(3001, $"Transient session {sessionId} not found", sessionId.ToString());
+                    throw new CodeException(ErrorCodes.TransientSession.SessionNotFound, $"Transient session {sessionId} not found", sessionId.ToString());
                 }
 
                 if (session.SyncType != SyncType.Transient)
                 {
-                    throw new CodeException(3005, $"Session {sessionId} is not a transient type", sessionId.ToString());
+                    throw new CodeException(ErrorCodes.TransientSession.InvalidSessionType, $"Session {sessionId} is not a transient type", sessionId.ToString());
                 }
 
                 // Find all transient states for this session
@@ -188,7 +189,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
             catch (Exception ex)
             {
                 Logger.LogError(ex, $"Failed to rollback transient session: {sessionId}");
-                throw new CodeException(3003, $"Failed to rollback transient session {sessionId}", ex);
+                throw new CodeException(ErrorCodes.TransientSession.RollbackFailed, $"Failed to rollback transient session {sessionId}", ex);
             }
         }, nameof(Rollback));
     }
@@ -208,7 +209,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
                 var session = _context.SyncSessions.FirstOrDefault(s => s.Id == sessionId);
                 if (session == null)
                 {
-                    throw new CodeException(3001, $"Transient session {sessionId} not found", sessionId.ToString());
+                    throw new CodeException(ErrorCodes.TransientSession.SessionNotFound, $"Transient session {sessionId} not found", sessionId.ToString());
                 }
 
                 // Delete any remaining transient states
@@ -236,7 +237,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
             catch (Exception ex)
             {
                 Logger.LogError(ex, $"Failed to close transient session: {sessionId}");
-                throw new CodeException(3004, $"Failed to close transient session {sessionId}", ex);
+                throw new CodeException(ErrorCodes.TransientSession.CloseFailed, $"Failed to close transient session {sessionId}", ex);
             }
         }, nameof(Close));
     }
@@ -252,7 +253,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
 
             // This reuses the not-found code 3001 when no session has been started, or after the
             // current one has ended.
-            throw new CodeException(3001, "No current transient session");
+            throw new CodeException(ErrorCodes.TransientSession.SessionNotFound, "No current transient session");
         }, nameof(GetCurrentSession));
     }
 
@@ -271,12 +272,12 @@ public class TransientSessionService : BaseService, ITransientSessionService
                 var session = _context.SyncSessions.FirstOrDefault(s => s.Id == sessionId);
                 if (session == null)
                 {
-                    throw new CodeException(3001, $"Transient session {sessionId} not found", sessionId.ToString());
+                    throw new CodeException(ErrorCodes.TransientSession.SessionNotFound, $"Transient session {sessionId} not found", sessionId.ToString());
                 }
 
                 if (session.SyncType != SyncType.Transient)
                 {
-                    throw new CodeException(3005, $"Session {sessionId} is not a transient type", sessionId.ToString());
+                    throw new CodeException(ErrorCodes.TransientSession.InvalidSessionType, $"Session {sessionId} is not a transient type", sessionId.ToString());
                 }
 
                 var state = new SyncState
@@ -301,7 +302,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
             catch (Exception ex)
             {
                 Logger.LogError(ex, $"Failed to create transient state for session: {sessionId}");
-                throw new CodeException(3000, "Failed to create transient state", ex);
+                throw new CodeException(ErrorCodes.TransientSession.StartFailed, "Failed to create transient state", ex);
             }
         }, nameof(CreateTransientState));
     }
@@ -482,7 +483,7 @@ public class TransientSessionService : BaseService, ITransientSessionService
             catch (Exception ex)
             {
                 Logger.LogError(ex, "Failed to cleanup transient sessions");
-                throw new CodeException(3006, "Failed to cleanup transient sessions", ex);
+                throw new CodeException(ErrorCodes.TransientSession.CleanupFailed, "Failed to cleanup transient sessions", ex);
             }
         }, nameof(CleanupAll));
     }
