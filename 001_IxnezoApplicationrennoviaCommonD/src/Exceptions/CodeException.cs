@@ -90,42 +90,42 @@ public class CodeException<TCodeEnum> : CodeException
         string template;
         lock (_messageCache)
         {
-        // Fills the whole cache on first use only; it is never rebuilt after that.
-        if (_messageCache.Count == 0)
-        {
-            // GetFields also returns the special value__ instance field; that name is not in the
-            // list of member names, so the check below skips it.
-            var fields = typeof(TCodeEnum).GetFields();
-            var names = Enum.GetNames(typeof(TCodeEnum)).ToArray();
-            var values = Enum.GetValues(typeof(TCodeEnum));
-
-            foreach (var field in fields)
+            // Fills the whole cache on first use only; it is never rebuilt after that.
+            if (_messageCache.Count == 0)
             {
-                var customAttribs = field.GetCustomAttributes(typeof(ErrorMessageAttribute), false);
-                var nameIndex = Array.IndexOf(names, field.Name);
-                
-                if (nameIndex >= 0)
+                // GetFields also returns the special value__ instance field; that name is not in the
+                // list of member names, so the check below skips it.
+                var fields = typeof(TCodeEnum).GetFields();
+                var names = Enum.GetNames(typeof(TCodeEnum)).ToArray();
+                var values = Enum.GetValues(typeof(TCodeEnum));
+
+                foreach (var field in fields)
                 {
-                    // The cast to int works only if the enum's underlying type is int; any other
-                    // type makes the unbox throw InvalidCastException.
-                    var value = (int)(values.GetValue(nameIndex) ?? -1);
+                    var customAttribs = field.GetCustomAttributes(typeof(ErrorMessageAttribute), false);
+                    var nameIndex = Array.IndexOf(names, field.Name);
+                
+                    if (nameIndex >= 0)
+                    {
+                        // The cast to int works only if the enum's underlying type is int; any other
+                        // type makes the unbox throw InvalidCastException.
+                        var value = (int)(values.GetValue(nameIndex) ?? -1);
                     
-                    if (customAttribs.Length == 1)
-                    {
-                        var attrib = (ErrorMessageAttribute)customAttribs[0];
-                        // If two members share one value, the attribute text takes the entry.
-                        _messageCache[value] = attrib.ErrorMessage;
-                    }
-                    else if (!_messageCache.ContainsKey(value))
-                    {
-                        _messageCache[value] = $"Error message code: {field.Name} [{value}]";
+                        if (customAttribs.Length == 1)
+                        {
+                            var attrib = (ErrorMessageAttribute)customAttribs[0];
+                            // If two members share one value, the attribute text takes the entry.
+                            _messageCache[value] = attrib.ErrorMessage;
+                        }
+                        else if (!_messageCache.ContainsKey(value))
+                        {
+                            _messageCache[value] = $"Error message code: {field.Name} [{value}]";
+                        }
                     }
                 }
             }
-        }
 
-        // A code with no enum member throws KeyNotFoundException here.
-        template = _messageCache[codeValue];
+            // A code with no enum member throws KeyNotFoundException here.
+            template = _messageCache[codeValue];
         }
 
         return string.Format(template, messageArguments);
