@@ -138,6 +138,28 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
         Assert.Equal("skip-print", await ShopPrintStatus(app, 1001, 5102));
     }
 
+    [Fact]
+    public async Task RowLeftInFlightByAStoppedRunIsSentByTheNextDrain()
+    {
+        var app = App();
+        await Pull(app);
+        var id = app.GetRequiredService<IPrintStatusSyncService>()
+            .Enqueue(LocalItemId(app, 5102), 1001, 5102, PrintStatusEnum.DonePrint, "MarkDone").Value.Value;
+        using (var scope = app.CreateScope())
+        {
+            // As a drain leaves the row when the program stops during its PUT.
+            var db = scope.ServiceProvider.GetRequiredService<RennoViaDbContext>();
+            var row = db.PrintStatusWriteQueueRows.Single(r => r.Id == id);
+            (row.State, row.Changed) = (PrintStatusWriteQueueState.InFlight, DateTime.UtcNow.AddHours(-1));
+            db.SaveChanges();
+        }
+
+        // The next run's drain timer, in a scope of its own.
+        using var next = app.CreateScope();
+        Assert.Equal(1, (await next.ServiceProvider.GetRequiredService<IPrintStatusSyncService>().DrainAsync()).Value.Drained);
+        Assert.Equal("done-print", await ShopPrintStatus(app, 1001, 5102));
+    }
+
     [AvaloniaFact]
     public async Task SyncQueueWindowListsFiltersDrainsAndRetries()
     {

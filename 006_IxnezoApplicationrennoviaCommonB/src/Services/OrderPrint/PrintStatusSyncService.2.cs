@@ -11,7 +11,8 @@ using Microsoft.Extensions.Logging;
 namespace Ixnezo.Application.rennovia.Common.Business.Services.OrderPrint;
 
 /// <summary>
-/// Drains queued print-status writes to the shop, one batch of Unreachable rows per call. Each row
+/// Drains queued print-status writes to the shop, one batch of Unreachable rows, and of rows an
+/// earlier run left Pending, per call. Each row
 /// ends Succeeded, Failed or back in Unreachable; a thrown or unexpected error never drops a row.
 /// </summary>
 public class PrintStatusSyncService : IPrintStatusSyncService
@@ -26,6 +27,11 @@ public class PrintStatusSyncService : IPrintStatusSyncService
     /// (2^11 = 2048) every wait is the full 5 minutes.
     /// </summary>
     private static readonly TimeSpan BackoffCap = TimeSpan.FromMinutes(5);
+    /// <summary>
+    /// A row marked Pending before this time was left so by an earlier run that stopped during
+    /// its call, so it is sent again.
+    /// </summary>
+    private static readonly DateTime RunStarted = DateTime.UtcNow;
 
     private readonly IPrintStatusWriteQueueRepository _queueRepo;
     private readonly IOrderItemClient _orderItemClient;
@@ -53,7 +59,9 @@ public class PrintStatusSyncService : IPrintStatusSyncService
         if (batchSize <= 0) batchSize = 50;
 
         var report = new PrintStatusSyncReportDto();
-        var batch = _queueRepo.GetByState(PrintStatusWriteQueueState.Unreachable, batchSize);
+        var batch = _queueRepo.GetByState(PrintStatusWriteQueueState.Unreachable, batchSize)
+            .Concat(_queueRepo.GetByState(PrintStatusWriteQueueState.Pending, batchSize).Where(r => r.Changed < RunStarted))
+            .Take(batchSize);
 
         foreach (var row in batch)
         {

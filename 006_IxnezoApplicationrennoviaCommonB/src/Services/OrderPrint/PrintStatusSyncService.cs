@@ -1,7 +1,8 @@
 /*
  * Resends queued print-status changes to the order-item client in batches and records each row's
- * outcome on the row itself. DrainAsync fetches up to batchSize Pending rows and skips those still
- * inside their backoff window. It marks each remaining row InFlight and persists it, sends a PUT
+ * outcome on the row itself. DrainAsync fetches up to batchSize Pending rows, and rows an earlier run
+ * left InFlight, and skips those still inside their backoff window. It marks each remaining row
+ * InFlight and persists it, sends a PUT
  * carrying only the mapped print status, then lets ApplyOutcome set the row's next state before
  * persisting it again. The row's Attempts and its Changed or Enqueued timestamp drive the backoff.
  * Every outcome is tallied in one report, which is returned as a success even when rows fail.
@@ -46,6 +47,11 @@ public class PrintStatusSyncService : IPrintStatusSyncService
     /// </summary>
     private static readonly TimeSpan BackoffBase = TimeSpan.FromMilliseconds(200);
     private static readonly TimeSpan BackoffCap  = TimeSpan.FromMinutes(5);
+    /// <summary>
+    /// A row marked InFlight before this time was left so by an earlier run that stopped during
+    /// its PUT, so no drain of this run holds it and it is sent again.
+    /// </summary>
+    private static readonly DateTime RunStarted = DateTime.UtcNow;
 
     private readonly IPrintStatusWriteQueueRepository _queueRepo;
     private readonly IOrderItemClient                 _orderItemClient;
@@ -77,8 +83,10 @@ public class PrintStatusSyncService : IPrintStatusSyncService
 
         var report = new PrintStatusSyncReportDto();
 
-        // Pull a batch of pending rows.
-        var pending = _queueRepo.GetByState(PrintStatusWriteQueueState.Pending, batchSize);
+        // Pull a batch of pending rows, together with rows an earlier run left InFlight.
+        var pending = _queueRepo.GetByState(PrintStatusWriteQueueState.Pending, batchSize)
+            .Concat(_queueRepo.GetByState(PrintStatusWriteQueueState.InFlight, batchSize).Where(r => r.Changed < RunStarted))
+            .Take(batchSize);
         foreach (var row in pending)
         {
             // Cancellation is checked before each row, so rows not yet reached keep their Pending
