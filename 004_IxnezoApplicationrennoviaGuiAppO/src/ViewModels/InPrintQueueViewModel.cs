@@ -172,9 +172,12 @@ public class InPrintQueueViewModel : BaseViewModel
         IsBusy = true;
         try
         {
-            // The database work runs on a thread-pool thread. ApplyFilter then refills Rows after
-            // the await, back on the context RefreshAsync was awaited from.
-            await Task.Run(LoadFromDb);
+            // The database work runs on a thread-pool thread into a list of its own. The master
+            // list and Rows are then replaced after the await, back on the context RefreshAsync
+            // was awaited from, so a search or a tick meanwhile never meets a half-filled list.
+            var loaded = await Task.Run(LoadFromDb);
+            _all.Clear();
+            _all.AddRange(loaded);
             ApplyFilter();
         }
         finally
@@ -183,11 +186,11 @@ public class InPrintQueueViewModel : BaseViewModel
         }
     }
 
-    private void LoadFromDb()
+    private System.Collections.Generic.List<InPrintQueueRowViewModel> LoadFromDb()
     {
-        // Clearing first makes each load replace the list wholesale, so earlier row objects and
-        // their selection flags are dropped.
-        _all.Clear();
+        // Each load builds a new list that replaces the master list wholesale, so earlier row
+        // objects and their selection flags are dropped.
+        var loaded = new System.Collections.Generic.List<InPrintQueueRowViewModel>();
         // The scope and the repositories resolved from it are disposed when the method returns.
         using var scope = _scopeFactory.CreateScope();
         var queueRepo    = scope.ServiceProvider.GetRequiredService<IPrintStatusWriteQueueRepository>();
@@ -215,7 +218,7 @@ public class InPrintQueueViewModel : BaseViewModel
 
             // Variant is taken from the item's Code, and StagedAt from the queue row's Enqueued
             // time, which ApplyFilter sorts by.
-            _all.Add(new InPrintQueueRowViewModel
+            loaded.Add(new InPrintQueueRowViewModel
             {
                 QueueRowId    = row.Id,
                 OrderItemId   = row.OrderItemId,
@@ -230,7 +233,8 @@ public class InPrintQueueViewModel : BaseViewModel
         }
 
         // Wire selection-changed forwarding on every row.
-        foreach (var r in _all) r.PropertyChanged += OnRowPropertyChanged;
+        foreach (var r in loaded) r.PropertyChanged += OnRowPropertyChanged;
+        return loaded;
     }
 
     private void ApplyFilter()

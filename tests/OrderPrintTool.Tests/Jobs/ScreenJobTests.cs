@@ -139,6 +139,38 @@ public sealed class ScreenJobTests : IClassFixture<ShopStandInFixture>, IDisposa
     }
 
     [Fact]
+    public async Task InPrintQueueEnteredAgainDuringALoadListsEachItemOnce()
+    {
+        var app = App();
+        await Pull(app);
+        var sync = app.GetRequiredService<IPrintStatusSyncService>();
+        sync.Enqueue(LocalItemId(app, 5101), 1001, 5101, PrintStatusEnum.InPrint, "Stage");
+        sync.Enqueue(LocalItemId(app, 5102), 1001, 5102, PrintStatusEnum.InPrint, "Stage");
+        var scopes = new FirstScopeWaits(app.GetRequiredService<IServiceScopeFactory>());
+        var vm = new InPrintQueueViewModel(scopes, app.GetRequiredService<MainWindowViewModel>(), sync);
+
+        var first = vm.OnEnterAsync();
+        await scopes.Reached.Task;
+        await vm.OnEnterAsync();
+        scopes.Gate.SetResult();
+        await first;
+
+        Assert.Equal(2, vm.Rows.Count);
+    }
+
+    /// <summary>Holds the first load at its scope until the test opens the gate.</summary>
+    private sealed class FirstScopeWaits(IServiceScopeFactory inner) : IServiceScopeFactory
+    {
+        public readonly TaskCompletionSource Reached = new(), Gate = new();
+
+        public IServiceScope CreateScope()
+        {
+            if (Reached.TrySetResult()) Gate.Task.Wait();
+            return inner.CreateScope();
+        }
+    }
+
+    [Fact]
     public async Task RowLeftInFlightByAStoppedRunIsSentByTheNextDrain()
     {
         var app = App();
