@@ -133,10 +133,10 @@ public class ExcelLabelGenerator
             Footer = 0.3
         };
 
-        // These are appended after SheetData, and pageMargins comes after pageSetup here.
+        // These are appended after SheetData, and the schema wants pageMargins before pageSetup.
         // Inserting Columns before SheetData later keeps this order valid.
-        worksheetPart.Worksheet.AppendChild(pageSetup);
         worksheetPart.Worksheet.AppendChild(pageMargins);
+        worksheetPart.Worksheet.AppendChild(pageSetup);
 
         // Set column widths
         Columns columns = new Columns();
@@ -226,11 +226,12 @@ public class ExcelLabelGenerator
     private static readonly System.Text.RegularExpressions.Regex BoldPattern =
         new System.Text.RegularExpressions.Regex(@"\*\*(.+?)\*\*", System.Text.RegularExpressions.RegexOptions.Compiled);
 
+    // Underscores inside a word, as in snake_case names and e-mail addresses, are not markers.
     private static readonly System.Text.RegularExpressions.Regex ItalicPattern =
-        new System.Text.RegularExpressions.Regex(@"__(.+?)__", System.Text.RegularExpressions.RegexOptions.Compiled);
+        new System.Text.RegularExpressions.Regex(@"(?<!\w)__(.+?)__(?!\w)", System.Text.RegularExpressions.RegexOptions.Compiled);
 
     private static readonly System.Text.RegularExpressions.Regex UnderlinePattern =
-        new System.Text.RegularExpressions.Regex(@"_(.+?)_", System.Text.RegularExpressions.RegexOptions.Compiled);
+        new System.Text.RegularExpressions.Regex(@"(?<!\w)_(.+?)_(?!\w)", System.Text.RegularExpressions.RegexOptions.Compiled);
 
     private static readonly System.Text.RegularExpressions.Regex FontSizePattern =
         new System.Text.RegularExpressions.Regex(@"\^\^(\d+)\^(.*?)\^\^", System.Text.RegularExpressions.RegexOptions.Compiled);

@@ -1,4 +1,5 @@
 using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Validation;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Ixnezo.Application.rennovia.Common.Data.Repositories;
 using Ixnezo.Application.rennovia.Gui.App.OrderPrintTool.Configuration;
@@ -47,6 +48,22 @@ public sealed class LabelExportTests : DatabaseTestBase
         Assert.Empty(report.Errors);
         Assert.Equal(Path.Combine(Dir, "labels.xlsx"), report.OutputPath);
         Assert.Equal(new[] { "1001\nMugs\nBR4 : 2\nBR8 : 1", "1002\nCards\nA5 : 1" }, ReadLabels(report.OutputPath));
+    }
+
+    [Fact]
+    public async Task LabelWithoutATemplateIsAValidWorkbookThatKeepsColumnNamesAsWritten()
+    {
+        _option.Settings.Print.LabelTemplate = string.Empty;
+
+        var result = await _service.ExportAsync(Rows(), "labels.xlsx");
+
+        using (var doc = SpreadsheetDocument.Open(result.Value!.OutputPath, false))
+        {
+            var sheet = doc.WorkbookPart!.WorksheetParts.Single();
+            Assert.Empty(new OpenXmlValidator().Validate(sheet).Select(e => e.Description));
+            Assert.Empty(sheet.Worksheet.Descendants<Underline>());
+        }
+        Assert.Contains("\nprod_var_type_list: BR4 : 2\nBR8 : 1\n", ReadLabels(result.Value.OutputPath)[0]);
     }
 
     [Fact]
